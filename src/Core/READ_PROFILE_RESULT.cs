@@ -1,0 +1,10 @@
+namespace _Project._Scripts.Core
+{
+  public enum READ_PROFILE_RESULT
+  {
+    READ_SUCCESS,
+    FILE_NOT_FOUND,
+    HASH_NOT_FOUND,
+    HASH_DOES_NOT_MATCH
+  }
+}

@@ -1,0 +1,85 @@
+using System.Collections.Generic;
+using System.Linq;
+using DG.Tweening;
+using UnityEngine;
+using UnityEngine.Rendering;
+
+namespace _Project._Scripts.Gameplay.ActivationResults
+{
+    public class Result_JumpTween : AbstractActivationResult
+    {
+        public Transform TargetTransform;
+        public Vector2 Direction;
+        public float Length;
+        public float JumpPower;
+        public float Duration;
+        public int JumpsCount;
+        
+        public bool ChangeSortingWhileAnimating;
+        public int SortingOrderWhileAnimating;
+        
+        public bool ChangeLayerWhileAnimating = true;
+        
+        private string _animationLayerName = "AboveDefault";
+        private string _defaultLayerName = "Default";
+
+        private Dictionary<SortingGroup, int> _sortGroupToSortingOrderDict = new Dictionary<SortingGroup, int>();
+        
+        private Sequence _tweener;
+        
+        public override void Execute()
+        {
+            if (_tweener != null && _tweener.IsActive())
+            {
+                _tweener.Kill(false);
+                _tweener = null;
+            }
+
+            if (_sortGroupToSortingOrderDict.Count == 0)
+            {
+                var sorts = TargetTransform.GetComponentsInChildren<SortingGroup>();
+                foreach (var sort in sorts)
+                {
+                    //caching sorting order of the object
+                    _sortGroupToSortingOrderDict[sort] = sort.sortingOrder;
+                }
+            }
+            
+            if (ChangeLayerWhileAnimating || ChangeSortingWhileAnimating)
+            {
+                _sortGroupToSortingOrderDict.Keys.ToList().ForEach(gr =>
+                {
+                    if (ChangeSortingWhileAnimating)
+                        gr.sortingOrder = SortingOrderWhileAnimating;
+                    if (ChangeLayerWhileAnimating)
+                        gr.sortingLayerName = _animationLayerName;
+                });
+            }
+            
+            var endPos = transform.position + new Vector3(Direction.x, Direction.y, transform.position.z) * Length;
+            _tweener = TargetTransform.DOJump(endPos, JumpPower, JumpsCount, Duration);
+            
+            //reverting
+            if (ChangeLayerWhileAnimating || ChangeSortingWhileAnimating)
+            {
+                _tweener.OnKill(() =>
+                {
+                    _sortGroupToSortingOrderDict.Keys.ToList().ForEach(gr =>
+                    {
+                        if (ChangeSortingWhileAnimating)
+                            gr.sortingOrder = _sortGroupToSortingOrderDict[gr];
+                        if (ChangeLayerWhileAnimating)
+                            gr.sortingLayerName = _defaultLayerName;
+                    });
+                });
+            }
+        }
+        
+        private void OnDrawGizmosSelected()
+        {
+            Gizmos.color = Color.blue;
+            var direction = transform.position + new Vector3(Direction.x, Direction.y, transform.position.z) * Length;
+            Gizmos.DrawLine(transform.position, direction);
+        }
+    }
+}

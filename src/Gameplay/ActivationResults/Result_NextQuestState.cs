@@ -1,0 +1,14 @@
+using UnityEngine;
+
+namespace _Project._Scripts.Gameplay.ActivationResults
+{
+    [RequireComponent(typeof(QuestStatesObject))]
+    public class Result_NextQuestState : AbstractActivationResult
+    {
+        public override void Execute()
+        {
+            var questStates = GetComponent<QuestStatesObject>();
+            questStates.NextState();
+        }
+    }
+}

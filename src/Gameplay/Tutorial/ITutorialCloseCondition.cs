@@ -1,0 +1,9 @@
+namespace _Project._Scripts.Gameplay.Tutorial
+{
+  public interface ITutorialCloseCondition
+  {
+    public bool Check();
+    public void Init();
+    public void Cleanup();
+  }
+}

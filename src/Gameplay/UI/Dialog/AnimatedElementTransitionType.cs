@@ -1,0 +1,11 @@
+namespace _Project._Scripts.Gameplay.UI.Dialog
+{
+  public enum AnimatedElementTransitionType
+  {
+    PlayAnimation,
+    Move,
+    Highlight,
+    Hide,
+    Flip
+  }
+}

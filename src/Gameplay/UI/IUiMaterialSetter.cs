@@ -1,0 +1,7 @@
+namespace _Project._Scripts.Gameplay.UI
+{
+  public interface IUiMaterialSetter
+  {
+    public void SetMaterial(ColorSchemeData colorScheme);
+  }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace _Project._Scripts.Gameplay.UI.Settings
+{
+    public class ResolutionControl : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.Events;
+
+namespace _Project._Scripts.Gameplay.UI
+{
+    public class UnityRectEvent : UnityEvent<RectTransform>
+    {
+    }
+}
