@@ -152,7 +152,7 @@ namespace _Project._Scripts.Core
             if (IsAchievementUnlocked("ach_all_cards")) return;
 
             
-            var totalCount = _gm.Config.Mode == GameMode.PellaRa_SE ? 20 : 25;
+            var totalCount = _gm.Config.Mode == GameMode.BigFish_SE ? 20 : 25;
             if (CurrentProfile.CollectedCards.Count >= totalCount)
                 _gm.ProfileService.UnlockAchievement("ach_all_cards");
         }

@@ -50,7 +50,7 @@ namespace _Project._Scripts.Core
                  return;
             }
             
-            if (nextLevel > 20 && _gm.Config.Mode == GameMode.PellaRa_SE)
+            if (nextLevel > 20 && _gm.Config.Mode == GameMode.BigFish_SE)
             {
                 SwitchScene("Authors_SE", true); 
                 return;

@@ -4,7 +4,6 @@
  * default.
  */
 using System;
-using GalaxyCSharp;
 
 namespace _Project._Scripts.GalaxyManager
 {

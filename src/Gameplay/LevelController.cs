@@ -102,7 +102,7 @@ namespace _Project._Scripts.Gameplay
             else _cutsceneCoroutine = StartCoroutine(CutsceneCoroutine(animationDirector, animationDelay));
         }
 
-        public void Pause(bool isPause)
+        public void Pause(bool isPause = true)
         {
             CurrentLevelState = isPause ? LevelState.Pause : LevelState.MainGameplay;
         }

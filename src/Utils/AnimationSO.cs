@@ -35,7 +35,7 @@ namespace _Project._Scripts.Utils
         { 
             get{
                 return Type != AnimationPropertyType.ColliderEnabled
-                    && Type != AnimationPropertyType.GameObjectActive
+                    && Type != AnimationPropertyType.IsActive
                     && Type != AnimationPropertyType.SpriteRendererAlpha;}
         }
     }

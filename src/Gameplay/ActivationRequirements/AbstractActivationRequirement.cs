@@ -9,8 +9,8 @@ namespace _Project._Scripts.Gameplay.ActivationRequirements
         [SerializeField] private TriggerLayer _triggerLayer;
         public bool IsApplicable(IInteractionTrigger trigger)
         {
-            return _triggerLayer == TriggerLayer.None 
-                   || trigger.TriggerLayer == TriggerLayer.None 
+            return _triggerLayer == TriggerLayer.Any 
+                   || trigger.TriggerLayer == TriggerLayer.Any 
                    || (_triggerLayer & trigger.TriggerLayer) != 0;
         }
 

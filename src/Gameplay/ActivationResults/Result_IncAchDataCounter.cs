@@ -9,7 +9,7 @@ namespace _Project._Scripts.Gameplay.ActivationResults
 
         public override void Execute()
         {
-            if (CountableDataType == AchCountableData.None)
+            if (CountableDataType == AchCountableData.NoCount)
                 return;
 
             GameManager.Instance.ProfileService.IncreaseAchDataCounter(CountableDataType);

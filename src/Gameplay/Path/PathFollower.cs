@@ -1,4 +1,3 @@
-using _Project._Scripts.Gameplay.Character;
 using PathCreation;
 using UnityEngine;
 using UnityEngine.Serialization;

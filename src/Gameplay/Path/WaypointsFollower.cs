@@ -134,7 +134,7 @@ namespace _Project._Scripts.Gameplay.Path
                 Animator.Play(waypointSettings.Animation);
             }
 
-            if (waypointSettings.Behaviour == WaypointBehaviour.NONE)
+            if (waypointSettings.Behaviour == WaypointBehaviour.NO)
                 yield break;
 
             if (waypointSettings.Behaviour == WaypointBehaviour.WAIT_TIME)

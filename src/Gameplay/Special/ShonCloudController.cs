@@ -24,7 +24,7 @@ namespace _Project._Scripts.Gameplay.Special {
 
       var levelController = FindObjectOfType<LevelController>();
 
-      if (levelController.CurrentLevelState != LevelState.Completed) {
+      if (levelController.CurrentLevelState != LevelController.LevelState.MainGameplay) {
         levelController.PlayCutscene(QuestAnimationDirector, 0f, true);
 
         FindObjectsOfType<PathController>().ForEach(p => {

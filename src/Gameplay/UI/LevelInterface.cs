@@ -78,7 +78,7 @@ namespace _Project._Scripts.Gameplay.UI
 
             if (_gm.Input.EscPressed)
             {
-                if (_levelController.CurrentLevelState == LevelController.LevelState.Normal &&
+                if (_levelController.CurrentLevelState == LevelController.LevelState.MainGameplay &&
                     !_pauseMenu.IsOpened)
                 {
                     _pauseMenu.Open();
@@ -94,7 +94,7 @@ namespace _Project._Scripts.Gameplay.UI
         public void ScrollFindablesTo(RectTransform childRect)
         {
             Canvas.ForceUpdateCanvases();
-            Vector2 newAnchoredPos = _scrollRect.transform.InverseTransformPoint(_findablesParent.position) 
+            Vector2 newAnchoredPos = (Vector2)_scrollRect.transform.InverseTransformPoint(_findablesParent.position) 
                                      - (Vector2)_scrollRect.transform.InverseTransformPoint(childRect.position);
 
             DOTween.To(() =>
@@ -384,7 +384,7 @@ namespace _Project._Scripts.Gameplay.UI
 
         private void OnLevelStateChange(LevelController.LevelState levelState)
         {
-            if (levelState == LevelController.LevelState.Normal)
+            if (levelState == LevelController.LevelState.MainGameplay)
             {
                 Show();
                 return;

@@ -99,7 +99,7 @@ namespace _Project._Scripts.Gameplay.UI
         {
             if (!IsAccessible)
             {
-                if (_gm.IsLorvoza && LevelNumber > 20 && !_showHintCoroutineRunning)
+                if (_gm.IsBfg && LevelNumber > 20 && !_showHintCoroutineRunning)
                 {
                      _levelProgress = _gm.ProfileService.GetLevelProgress(20);
                      if (!_levelProgress.IsCompleted)

@@ -46,7 +46,7 @@ namespace _Project._Scripts.Gameplay.UI
         {
             //give animation time to start
             yield return null;
-            while (_lc.CurrentLevelState != LevelState.WaitingForUser)
+            while (_lc.CurrentLevelState != LevelController.LevelState.MainGameplay)
             {
                 yield return null;
             }

@@ -10,6 +10,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 namespace _Project._Scripts.Gameplay.UI.CE {
+  using Path = System.IO.Path;
   [RequireComponent(typeof(AudioSource))]
   public class MusicListView : MonoBehaviour, ILocalizationParamsManager {
     private readonly Dictionary<Toggle, AudioClip> _playTogglesToTrackDict = new();

@@ -10,6 +10,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 namespace _Project._Scripts.Gameplay.UI.CE {
+  using Path = System.IO.Path;
   public class WallpaperView : MonoBehaviour, ILocalizationParamsManager {
     [SerializeField] private Image _wallpaperImage;
     [SerializeField] private TextMeshProUGUI _text;
@@ -77,7 +78,7 @@ namespace _Project._Scripts.Gameplay.UI.CE {
     }
 
     private void UpdateView() {
-      _wallpaperImage.sprite = _gm.Config.Mode == GameMode.PellaRa_CE ?
+      _wallpaperImage.sprite = _gm.Config.Mode == GameMode.BigFish_CE ?
         WallpaperItem.UiSpriteCE : WallpaperItem.UiSprite;
     }
 

@@ -1,0 +1,302 @@
+// Stand-in for Unity UI (UnityEngine.UI, UnityEngine.EventSystems): the controls keep their values
+// and raise their events when a value changes; Button and Toggle answer OnPointerClick;
+// GraphicRaycaster returns the active raycast-target graphics of its canvas under the point.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.EventSystems
+{
+    public class UIBehaviour : MonoBehaviour { }
+
+    public interface IEventSystemHandler { }
+    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+
+    public class BaseEventData
+    {
+        public BaseEventData(EventSystem eventSystem) { }
+    }
+
+
+    public class PointerEventData : BaseEventData
+    {
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+        public Vector2 position { get; set; }
+        public InputButton button { get; set; }
+        public int clickCount { get; set; } = 1;
+        public enum InputButton { Left, Right, Middle }
+    }
+
+    public struct RaycastResult
+    {
+        public GameObject gameObject { get; set; }
+    }
+
+    public class EventSystem : UIBehaviour
+    {
+        public static EventSystem current { get; set; }
+        private void Awake() => current = this;
+    }
+
+    public abstract class BaseRaycaster : UIBehaviour
+    {
+        public abstract void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList);
+    }
+}
+
+namespace UnityEngine
+{
+    public class RectTransform : Transform
+    {
+        public Vector2 anchoredPosition { get; set; }
+        public Vector2 sizeDelta { get; set; }
+        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
+        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
+        public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
+
+        public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
+
+        public void GetWorldCorners(Vector3[] corners)
+        {
+            var r = rect;
+            corners[0] = TransformPoint(new Vector3(r.xMin, r.yMin));
+            corners[1] = TransformPoint(new Vector3(r.xMin, r.yMax));
+            corners[2] = TransformPoint(new Vector3(r.xMax, r.yMax));
+            corners[3] = TransformPoint(new Vector3(r.xMax, r.yMin));
+        }
+
+        internal void CopyRect(RectTransform src)
+        {
+            anchoredPosition = src.anchoredPosition;
+            sizeDelta = src.sizeDelta;
+            anchorMin = src.anchorMin;
+            anchorMax = src.anchorMax;
+            pivot = src.pivot;
+        }
+    }
+
+    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+
+    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+
+    public class Canvas : Behaviour
+    {
+        public RenderMode renderMode { get; set; }
+        public int sortingOrder { get; set; }
+        public float referencePixelsPerUnit { get; set; } = 100f;
+        public Camera worldCamera { get; set; }
+        public static void ForceUpdateCanvases() { }
+    }
+
+    public static class RectTransformUtility
+    {
+        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
+        {
+            var world = cam == null ? (Vector3)screenPoint : cam.ScreenToWorldPoint(screenPoint);
+            localPoint = rect.InverseTransformPoint(world);
+            return true;
+        }
+    }
+
+    public class CanvasGroup : Behaviour
+    {
+        public float alpha { get; set; } = 1f;
+        public bool interactable { get; set; } = true;
+        public bool blocksRaycasts { get; set; } = true;
+    }
+}
+
+namespace UnityEngine.UI
+{
+    public class Graphic : UIBehaviour
+    {
+        public virtual Color color { get; set; } = Color.white;
+        public bool raycastTarget { get; set; } = true;
+        public virtual Material material { get; set; }
+        public RectTransform rectTransform => transform as RectTransform;
+    }
+
+    public class MaskableGraphic : Graphic { }
+
+    public class Image : MaskableGraphic
+    {
+        public enum Type { Simple, Sliced, Tiled, Filled }
+        public Sprite sprite { get; set; }
+        public float fillAmount { get; set; } = 1f;
+        public Type type { get; set; }
+    }
+
+    public class RawImage : MaskableGraphic
+    {
+        public Texture texture { get; set; }
+    }
+
+    public class Text : MaskableGraphic
+    {
+        public string text { get; set; }
+    }
+
+    public class Selectable : UIBehaviour
+    {
+        public bool interactable { get; set; } = true;
+        public Graphic targetGraphic { get; set; }
+        public static Selectable Selected { get; private set; }
+        public virtual void Select() => Selected = this;
+    }
+
+    public class Button : Selectable, IPointerClickHandler
+    {
+        public class ButtonClickedEvent : UnityEvent { }
+        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (isActiveAndEnabled && interactable) onClick.Invoke();
+        }
+    }
+
+    public class ToggleGroup : UIBehaviour { }
+
+    public class Toggle : Selectable, IPointerClickHandler
+    {
+        public class ToggleEvent : UnityEvent<bool> { }
+        private bool _isOn;
+        public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
+        public ToggleGroup group { get; set; }
+
+        public bool isOn
+        {
+            get => _isOn;
+            set
+            {
+                if (_isOn == value) return;
+                _isOn = value;
+                onValueChanged.Invoke(value);
+            }
+        }
+
+        public void SetIsOnWithoutNotify(bool value) => _isOn = value;
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (isActiveAndEnabled && interactable) isOn = !isOn;
+        }
+    }
+
+    public class Slider : Selectable
+    {
+        public class SliderEvent : UnityEvent<float> { }
+        private float _value;
+        public float minValue { get; set; }
+        public float maxValue { get; set; } = 1f;
+        public SliderEvent onValueChanged { get; set; } = new SliderEvent();
+
+        public float value
+        {
+            get => _value;
+            set
+            {
+                var v = Mathf.Clamp(value, minValue, maxValue);
+                if (_value == v) return;
+                _value = v;
+                onValueChanged.Invoke(v);
+            }
+        }
+
+        public void SetValueWithoutNotify(float v) => _value = Mathf.Clamp(v, minValue, maxValue);
+    }
+
+    public class Scrollbar : Selectable
+    {
+        public class ScrollEvent : UnityEvent<float> { }
+        private float _value;
+        public ScrollEvent onValueChanged { get; set; } = new ScrollEvent();
+        public float size { get; set; } = 0.2f;
+
+        public float value
+        {
+            get => _value;
+            set
+            {
+                var v = Mathf.Clamp01(value);
+                if (_value == v) return;
+                _value = v;
+                onValueChanged.Invoke(v);
+            }
+        }
+    }
+
+    public class ScrollRect : UIBehaviour
+    {
+        public class ScrollRectEvent : UnityEvent<Vector2> { }
+        private Vector2 _normalizedPosition;
+        public RectTransform content { get; set; }
+        public RectTransform viewport { get; set; }
+        public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
+
+        public Vector2 normalizedPosition
+        {
+            get => _normalizedPosition;
+            set
+            {
+                if (_normalizedPosition == value) return;
+                _normalizedPosition = value;
+                onValueChanged.Invoke(value);
+            }
+        }
+
+        public float horizontalNormalizedPosition
+        {
+            get => _normalizedPosition.x;
+            set => normalizedPosition = new Vector2(value, _normalizedPosition.y);
+        }
+
+        public float verticalNormalizedPosition
+        {
+            get => _normalizedPosition.y;
+            set => normalizedPosition = new Vector2(_normalizedPosition.x, value);
+        }
+    }
+
+    public class LayoutElement : UIBehaviour
+    {
+        public float minWidth { get; set; } = -1;
+        public float minHeight { get; set; } = -1;
+        public float preferredWidth { get; set; } = -1;
+        public float preferredHeight { get; set; } = -1;
+    }
+
+    public class LayoutGroup : UIBehaviour { }
+    public class HorizontalOrVerticalLayoutGroup : LayoutGroup
+    {
+        public float spacing { get; set; }
+        public TextAnchor childAlignment { get; set; }
+        public bool childForceExpandWidth { get; set; } = true;
+        public bool childForceExpandHeight { get; set; } = true;
+    }
+    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+
+    public class GridLayoutGroup : LayoutGroup
+    {
+        public Vector2 cellSize { get; set; }
+        public Vector2 spacing { get; set; }
+    }
+
+    public class GraphicRaycaster : BaseRaycaster
+    {
+        public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
+        {
+            foreach (var g in GetComponentsInChildren<Graphic>())
+            {
+                if (!g.raycastTarget || !g.isActiveAndEnabled || !(g.transform is RectTransform rt)) continue;
+                var corners = new Vector3[4];
+                rt.GetWorldCorners(corners);
+                var p = eventData.position;
+                if (p.x >= corners[0].x && p.x <= corners[2].x && p.y >= corners[0].y && p.y <= corners[2].y)
+                    resultAppendList.Add(new RaycastResult { gameObject = g.gameObject });
+            }
+        }
+    }
+}
