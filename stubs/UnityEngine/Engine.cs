@@ -34,8 +34,9 @@ namespace UnityEngine
                 .Select(m => (m, attr: m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>()))
                 .Where(p => p.attr != null)
                 .ToList();
+            SceneManager.BeginLoad(firstScene);
             foreach (var (m, _) in methods.Where(p => p.attr.LoadType == RuntimeInitializeLoadType.BeforeSceneLoad)) m.Invoke(null, null);
-            SceneManager.LoadScene(firstScene);
+            SceneManager.EndLoad();
             foreach (var (m, _) in methods.Where(p => p.attr.LoadType != RuntimeInitializeLoadType.BeforeSceneLoad)) m.Invoke(null, null);
         }
 
@@ -87,6 +88,10 @@ namespace UnityEngine
             Application.Reset();
             PlayerPrefs.DeleteAll();
             Random.Reset();
+            U2D.SpriteAtlasManager.Reset();
+            Cursor.SetCursor(null, Vector2.zero, CursorMode.Auto);
+            Screen.Reset();
+            QualitySettings.vSyncCount = 0;
             var handlers = OnReset;
             handlers?.Invoke();
         }
@@ -231,7 +236,7 @@ namespace UnityEngine
         internal void Step(bool endOfFrame)
         {
             if (Done) return;
-            if (Owner == null || !Owner.isActiveAndEnabled) { Done = true; return; }
+            if (Owner == null || !Owner.gameObject.activeInHierarchy) { Done = true; return; }
             if (endOfFrame && !(_wait is WaitForEndOfFrame)) return;
             if (Waiting(endOfFrame)) return;
             _wait = null;

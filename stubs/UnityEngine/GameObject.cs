@@ -89,6 +89,17 @@ namespace UnityEngine
             var c = (Component)Activator.CreateInstance(type, true);
             c._gameObject = this;
             c.name = name;
+            if (c is Transform t && Components.Count > 0)
+            {
+                // A RectTransform takes the place of the plain Transform.
+                var old = transform;
+                t.CopyLocal(old);
+                t.SetParentSilently(old.parent);
+                foreach (var child in old.Children.ToArray()) child.SetParentSilently(t);
+                old.SetParentSilently(null);
+                Components[0] = t;
+                return c;
+            }
             Components.Add(c);
             return c;
         }
@@ -167,7 +178,7 @@ namespace UnityEngine
             }
             else
             {
-                if (this is MonoBehaviour mb) mb.StopAllCoroutines();
+                if (!goActive && this is MonoBehaviour mb) mb.StopAllCoroutines();
                 Messages.Call(this, "OnDisable");
             }
         }
@@ -179,7 +190,7 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
-            if (!isActiveAndEnabled)
+            if (!gameObject.activeInHierarchy)
             {
                 Debug.LogError($"Coroutine couldn't be started because the game object '{name}' is inactive!");
                 return null;

@@ -38,7 +38,8 @@ namespace UnityEngine.SceneManagement
 
     public static class SceneManager
     {
-        private static Scene _active;
+        // As in the player, there is always an active scene: an untitled one until a load.
+        private static Scene _active = new Scene(new SceneData { Name = "" });
         internal static Scene DontDestroyScene = new Scene(new SceneData { Name = "DontDestroyOnLoad" });
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
@@ -47,6 +48,13 @@ namespace UnityEngine.SceneManagement
 
         public static void LoadScene(string sceneName)
         {
+            BeginLoad(sceneName);
+            EndLoad();
+        }
+
+        // The old scene goes and the new one is active; objects made now belong to it.
+        internal static void BeginLoad(string sceneName)
+        {
             var old = _active;
             if (old.Data != null)
             {
@@ -54,8 +62,9 @@ namespace UnityEngine.SceneManagement
                 old.Data.Loaded = false;
             }
             _active = new Scene(new SceneData { Name = sceneName });
-            sceneLoaded?.Invoke(_active, LoadSceneMode.Single);
         }
+
+        internal static void EndLoad() => sceneLoaded?.Invoke(_active, LoadSceneMode.Single);
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
         {
@@ -79,7 +88,7 @@ namespace UnityEngine.SceneManagement
         internal static void Reset()
         {
             _generation++;
-            _active = default;
+            _active = new Scene(new SceneData { Name = "" });
             DontDestroyScene = new Scene(new SceneData { Name = "DontDestroyOnLoad" });
             sceneLoaded = null;
         }
@@ -275,6 +284,14 @@ namespace UnityEngine
             width = w;
             height = h;
             fullScreen = fullscreen;
+        }
+
+        internal static void Reset()
+        {
+            width = 1920;
+            height = 1080;
+            fullScreen = false;
+            fullScreenMode = FullScreenMode.ExclusiveFullScreen;
         }
     }
 
