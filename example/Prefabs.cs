@@ -93,6 +93,7 @@ namespace _Project._Scripts.Example
                 ach.LockedSprite = BlankSprite(a.name + "_locked");
                 return ach;
             }).ToList();
+            profileService.CursorTexture = new Texture2D(32, 32) { name = "cursor" };
             var achievementPanel = UiObject("AchievementPanel", go.transform);
             achievementPanel.SetActive(false);
             profileService.AchievementPanel = achievementPanel.AddComponent<CanvasGroup>();

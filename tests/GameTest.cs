@@ -19,8 +19,8 @@ namespace _Project._Scripts.Tests
         {
             Engine.Reset();
             TempFolder = Directory.CreateTempSubdirectory("game-test").FullName;
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(TempFolder, "config"));
-            Environment.SetEnvironmentVariable("HOME", Path.Combine(TempFolder, "home"));
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateDirectory(Path.Combine(TempFolder, "config")).FullName);
+            Environment.SetEnvironmentVariable("HOME", Directory.CreateDirectory(Path.Combine(TempFolder, "home")).FullName);
             Application.streamingAssetsPath = Path.Combine(TempFolder, "StreamingAssets");
             Directory.CreateDirectory(Application.streamingAssetsPath);
         }
