@@ -335,7 +335,10 @@ namespace _Project._Scripts.Gameplay
             ObjectFoundAnimation(findableObject.FoundAnimationTarget);
 
             if (AllFindableObjects.TrueForAll(f => f.IsFound))
+            {
                 AllLevelObjectsFoundAchCheck();
+                StartCoroutine(ScheduleAllFoundModal());
+            }
         }
 
         private void OnSetFound()

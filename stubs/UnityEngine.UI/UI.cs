@@ -14,19 +14,11 @@ namespace UnityEngine.EventSystems
     public interface IEventSystemHandler { }
     public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
 
-    public class BaseEventData
+    public class PointerEventData
     {
-        public BaseEventData(EventSystem eventSystem) { }
-    }
-
-
-    public class PointerEventData : BaseEventData
-    {
-        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+        public PointerEventData(EventSystem eventSystem) { }
         public Vector2 position { get; set; }
-        public InputButton button { get; set; }
         public int clickCount { get; set; } = 1;
-        public enum InputButton { Left, Right, Middle }
     }
 
     public struct RaycastResult
@@ -79,12 +71,8 @@ namespace UnityEngine
 
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-
     public class Canvas : Behaviour
     {
-        public RenderMode renderMode { get; set; }
-        public int sortingOrder { get; set; }
         public float referencePixelsPerUnit { get; set; } = 100f;
         public Camera worldCamera { get; set; }
         public static void ForceUpdateCanvases() { }
@@ -103,8 +91,6 @@ namespace UnityEngine
     public class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1f;
-        public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
     }
 }
 
@@ -115,17 +101,13 @@ namespace UnityEngine.UI
         public virtual Color color { get; set; } = Color.white;
         public bool raycastTarget { get; set; } = true;
         public virtual Material material { get; set; }
-        public RectTransform rectTransform => transform as RectTransform;
     }
 
     public class MaskableGraphic : Graphic { }
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
         public Sprite sprite { get; set; }
-        public float fillAmount { get; set; } = 1f;
-        public Type type { get; set; }
     }
 
     public class RawImage : MaskableGraphic
@@ -141,7 +123,6 @@ namespace UnityEngine.UI
     public class Selectable : UIBehaviour
     {
         public bool interactable { get; set; } = true;
-        public Graphic targetGraphic { get; set; }
         public static Selectable Selected { get; private set; }
         public virtual void Select() => Selected = this;
     }
@@ -157,14 +138,11 @@ namespace UnityEngine.UI
         }
     }
 
-    public class ToggleGroup : UIBehaviour { }
-
     public class Toggle : Selectable, IPointerClickHandler
     {
         public class ToggleEvent : UnityEvent<bool> { }
         private bool _isOn;
         public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
-        public ToggleGroup group { get; set; }
 
         public bool isOn
         {
@@ -177,8 +155,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public void SetIsOnWithoutNotify(bool value) => _isOn = value;
-
         public virtual void OnPointerClick(PointerEventData eventData)
         {
             if (isActiveAndEnabled && interactable) isOn = !isOn;
@@ -189,8 +165,6 @@ namespace UnityEngine.UI
     {
         public class SliderEvent : UnityEvent<float> { }
         private float _value;
-        public float minValue { get; set; }
-        public float maxValue { get; set; } = 1f;
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
 
         public float value
@@ -198,14 +172,12 @@ namespace UnityEngine.UI
             get => _value;
             set
             {
-                var v = Mathf.Clamp(value, minValue, maxValue);
+                var v = Mathf.Clamp01(value);
                 if (_value == v) return;
                 _value = v;
                 onValueChanged.Invoke(v);
             }
         }
-
-        public void SetValueWithoutNotify(float v) => _value = Mathf.Clamp(v, minValue, maxValue);
     }
 
     public class Scrollbar : Selectable
@@ -213,7 +185,6 @@ namespace UnityEngine.UI
         public class ScrollEvent : UnityEvent<float> { }
         private float _value;
         public ScrollEvent onValueChanged { get; set; } = new ScrollEvent();
-        public float size { get; set; } = 0.2f;
 
         public float value
         {
@@ -232,8 +203,6 @@ namespace UnityEngine.UI
     {
         public class ScrollRectEvent : UnityEvent<Vector2> { }
         private Vector2 _normalizedPosition;
-        public RectTransform content { get; set; }
-        public RectTransform viewport { get; set; }
         public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
 
         public Vector2 normalizedPosition
@@ -246,26 +215,12 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(value);
             }
         }
-
-        public float horizontalNormalizedPosition
-        {
-            get => _normalizedPosition.x;
-            set => normalizedPosition = new Vector2(value, _normalizedPosition.y);
-        }
-
-        public float verticalNormalizedPosition
-        {
-            get => _normalizedPosition.y;
-            set => normalizedPosition = new Vector2(_normalizedPosition.x, value);
-        }
     }
 
     public class LayoutElement : UIBehaviour
     {
         public float minWidth { get; set; } = -1;
-        public float minHeight { get; set; } = -1;
         public float preferredWidth { get; set; } = -1;
-        public float preferredHeight { get; set; } = -1;
     }
 
     public class LayoutGroup : UIBehaviour { }
@@ -278,11 +233,7 @@ namespace UnityEngine.UI
     }
     public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
 
-    public class GridLayoutGroup : LayoutGroup
-    {
-        public Vector2 cellSize { get; set; }
-        public Vector2 spacing { get; set; }
-    }
+    public class GridLayoutGroup : LayoutGroup { }
 
     public class GraphicRaycaster : BaseRaycaster
     {

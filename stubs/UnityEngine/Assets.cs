@@ -70,7 +70,6 @@ namespace UnityEngine
     {
         private static readonly Dictionary<string, int> Ids = new Dictionary<string, int>();
         public static int PropertyToID(string name) => Ids.TryGetValue(name, out var id) ? id : Ids[name] = Ids.Count + 1;
-        public static Shader Find(string name) => new Shader { name = name };
     }
 
     public class Material : Object

@@ -66,10 +66,9 @@ namespace UnityEngine
                     if (Messages.Call(b, "Start") is IEnumerator e) ((MonoBehaviour)b).StartCoroutine(e);
                 }
             Send("Update");
-            StepCoroutines(false);
+            StepCoroutines();
             Send("LateUpdate");
             AfterUpdate?.Invoke();
-            StepCoroutines(true);
             FlushDestroyed();
             Input.EndFrame();
         }
@@ -120,7 +119,7 @@ namespace UnityEngine
         {
             var c = new Coroutine(owner, routine);
             Coroutines.Add(c);
-            c.Step(false);
+            c.Step();
             return c;
         }
 
@@ -141,10 +140,10 @@ namespace UnityEngine
             foreach (var c in Coroutines.Where(c => ReferenceEquals(c.Owner, owner)).ToArray()) StopCoroutine(c);
         }
 
-        private static void StepCoroutines(bool endOfFrame)
+        private static void StepCoroutines()
         {
             foreach (var c in Coroutines.ToArray())
-                if (!c.Done) c.Step(endOfFrame);
+                if (!c.Done) c.Step();
             Coroutines.RemoveAll(c => c.Done);
         }
 
@@ -217,15 +216,13 @@ namespace UnityEngine
             _stack.Push(routine);
         }
 
-        private bool Waiting(bool endOfFrame)
+        private bool Waiting()
         {
-            if (Time.frameCount == _frame && !(_wait is WaitForEndOfFrame)) return true;
+            if (Time.frameCount == _frame) return true;
             switch (_wait)
             {
                 case null: return false;
-                case WaitForEndOfFrame _: return !endOfFrame;
                 case WaitForSeconds _: return Time.time < _waitUntil - 1e-5f;
-                case WaitForSecondsRealtime _: return Time.realtimeSinceStartup < _waitUntil - 1e-5f;
                 case CustomYieldInstruction cy: return cy.keepWaiting;
                 case Coroutine co: return !co.Done;
                 case AsyncOperation op: return !op.isDone;
@@ -233,12 +230,11 @@ namespace UnityEngine
             }
         }
 
-        internal void Step(bool endOfFrame)
+        internal void Step()
         {
             if (Done) return;
             if (Owner == null || !Owner.gameObject.activeInHierarchy) { Done = true; return; }
-            if (endOfFrame && !(_wait is WaitForEndOfFrame)) return;
-            if (Waiting(endOfFrame)) return;
+            if (Waiting()) return;
             _wait = null;
             while (_stack.Count > 0)
             {
@@ -262,7 +258,6 @@ namespace UnityEngine
                 _wait = y;
                 _frame = Time.frameCount;
                 if (y is WaitForSeconds ws) _waitUntil = Time.time + ws.Seconds;
-                if (y is WaitForSecondsRealtime wr) _waitUntil = Time.realtimeSinceStartup + wr.Seconds;
                 return;
             }
             Done = true;
@@ -274,14 +269,6 @@ namespace UnityEngine
         internal readonly float Seconds;
         public WaitForSeconds(float seconds) => Seconds = seconds;
     }
-
-    public sealed class WaitForSecondsRealtime : YieldInstruction
-    {
-        internal readonly float Seconds;
-        public WaitForSecondsRealtime(float time) => Seconds = time;
-    }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -298,10 +285,4 @@ namespace UnityEngine
         public override bool keepWaiting => _predicate();
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> _predicate;
-        public WaitUntil(Func<bool> predicate) => _predicate = predicate;
-        public override bool keepWaiting => !_predicate();
-    }
 }

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Events: UnityEvent with runtime listeners and the persistent calls
-// a scene sets up (kept as listeners too).
+// a scene sets up (kept as listeners too). As in Unity, Invoke skips a listener whose target
+// object was destroyed.
 using System;
 using System.Collections.Generic;
 
@@ -23,8 +24,10 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
-            foreach (var l in _listeners.ToArray()) l();
+            foreach (var l in _listeners.ToArray()) if (Alive(l)) l();
         }
+
+        internal static bool Alive(Delegate d) => !(d.Target is Object o) || o != null;
 
         internal override void CopyFrom(UnityEventBase other, Func<object, object> map) =>
             _listeners = ((UnityEvent)other)._listeners.ConvertAll(l => Retarget(l, map));
@@ -46,7 +49,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0)
         {
-            foreach (var l in _listeners.ToArray()) l(arg0);
+            foreach (var l in _listeners.ToArray()) if (UnityEvent.Alive(l)) l(arg0);
         }
 
         internal override void CopyFrom(UnityEventBase other, Func<object, object> map) =>

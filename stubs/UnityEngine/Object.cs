@@ -113,6 +113,7 @@ namespace UnityEngine
         private static GameObject CreateShell(GameObject src, Dictionary<object, object> map)
         {
             var go = new GameObject(src.name, false);
+            if (src.transform is RectTransform) go.AddComponentSilently(src.transform.GetType());
             go.SetActiveSilently(src.activeSelf);
             go.tag = src.tag;
             go.layer = src.layer;

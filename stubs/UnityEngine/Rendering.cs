@@ -14,8 +14,10 @@ namespace UnityEngine
         private bool _isVisible;
         private MaterialPropertyBlock _block = new MaterialPropertyBlock();
 
+        [SerializeField] private Material m_Material;
+
         public bool enabled { get => _enabled; set => _enabled = value; }
-        public Material sharedMaterial { get; set; }
+        public Material sharedMaterial { get => m_Material; set => m_Material = value; }
         public Material material { get => sharedMaterial; set => sharedMaterial = value; }
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
@@ -61,7 +63,6 @@ namespace UnityEngine
         public void SetTexture(int nameID, Texture value) => _values[nameID] = value;
         public void SetTexture(string name, Texture value) => SetTexture(Shader.PropertyToID(name), value);
         public Texture GetTexture(int nameID) => _values.TryGetValue(nameID, out var v) ? v as Texture : null;
-        public bool isEmpty => _values.Count == 0;
         public void Clear() => _values.Clear();
 
         internal void CopyFrom(MaterialPropertyBlock other)
@@ -174,10 +175,7 @@ namespace UnityEngine.Rendering
 
 namespace UnityEngine.U2D
 {
-    public class SpriteAtlas : Object
-    {
-        public int spriteCount => 0;
-    }
+    public class SpriteAtlas : Object { }
 
     public static class SpriteAtlasManager
     {

@@ -16,7 +16,6 @@ namespace UnityEngine.SceneManagement
         internal SceneData Data;
         internal Scene(SceneData data) => Data = data;
         public string name => Data?.Name;
-        public bool isLoaded => Data != null && Data.Loaded;
         public bool IsValid() => Data != null;
         internal bool IsLive => Data != null && Data.Loaded;
         public GameObject[] GetRootGameObjects()
@@ -110,8 +109,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float smoothDeltaTime { get; private set; }
         public static float time { get; private set; }
-        public static float unscaledTime { get; private set; }
-        public static float realtimeSinceStartup => unscaledTime;
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
 
@@ -122,12 +119,11 @@ namespace UnityEngine
             deltaTime = dt * timeScale;
             smoothDeltaTime = deltaTime;
             time += deltaTime;
-            unscaledTime += dt;
         }
 
         internal static void Reset()
         {
-            deltaTime = unscaledDeltaTime = smoothDeltaTime = time = unscaledTime = 0;
+            deltaTime = unscaledDeltaTime = smoothDeltaTime = time = 0;
             frameCount = 0;
             timeScale = 1f;
         }
@@ -152,7 +148,7 @@ namespace UnityEngine
     public static class Input
     {
         private static readonly HashSet<int> Buttons = new HashSet<int>(), ButtonsDown = new HashSet<int>(), ButtonsUp = new HashSet<int>();
-        private static readonly HashSet<KeyCode> Keys = new HashSet<KeyCode>(), KeysDown = new HashSet<KeyCode>(), KeysUp = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> Keys = new HashSet<KeyCode>(), KeysDown = new HashSet<KeyCode>();
         private static readonly Dictionary<string, float> Axes = new Dictionary<string, float>();
         private static readonly List<Touch> Touches = new List<Touch>();
         private static Vector2 _scroll, _pendingScroll;
@@ -165,7 +161,6 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) => ButtonsUp.Contains(button);
         public static bool GetKey(KeyCode key) => Keys.Contains(key);
         public static bool GetKeyDown(KeyCode key) => KeysDown.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => KeysUp.Contains(key);
         public static float GetAxis(string axisName) => Axes.TryGetValue(axisName, out var v) ? v : 0f;
         public static Touch GetTouch(int index) => Touches[index];
 
@@ -183,7 +178,7 @@ namespace UnityEngine
         public static void SetKey(KeyCode key, bool down) => Pending.Add(() =>
         {
             if (down && Keys.Add(key)) KeysDown.Add(key);
-            if (!down && Keys.Remove(key)) KeysUp.Add(key);
+            if (!down) Keys.Remove(key);
         });
 
         public static void SetScroll(float y) => _pendingScroll = new Vector2(0, y);
@@ -200,7 +195,7 @@ namespace UnityEngine
 
         internal static void EndFrame()
         {
-            ButtonsDown.Clear(); ButtonsUp.Clear(); KeysDown.Clear(); KeysUp.Clear();
+            ButtonsDown.Clear(); ButtonsUp.Clear(); KeysDown.Clear();
         }
 
         internal static void Reset()

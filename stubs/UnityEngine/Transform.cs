@@ -70,6 +70,7 @@ namespace UnityEngine
             position += relativeTo == Space.World ? translation : rotation * translation;
         }
 
+
         public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
 
         public void SetParent(Transform p) => SetParent(p, true);
@@ -107,7 +108,6 @@ namespace UnityEngine
             if (this is RectTransform rt && src is RectTransform srt) rt.CopyRect(srt);
         }
 
-        public int GetSiblingIndex() => _parent == null ? 0 : _parent.Children.IndexOf(this);
 
         public void SetSiblingIndex(int index)
         {
@@ -128,13 +128,6 @@ namespace UnityEngine
                 if (t == null) return null;
             }
             return t;
-        }
-
-        public bool IsChildOf(Transform p)
-        {
-            for (var t = this; t != null; t = t._parent)
-                if (t == p) return true;
-            return false;
         }
 
         internal new T[] GetComponentsInChildren<T>(bool includeInactive)

@@ -1,4 +1,5 @@
 using _Project._Scripts.Gameplay.Minigames;
+using _Project._Scripts.Gameplay.UI;
 using UnityEngine;
 
 namespace _Project._Scripts.Gameplay.ActivationResults
@@ -16,6 +17,7 @@ namespace _Project._Scripts.Gameplay.ActivationResults
 
         public override void Execute()
         {
+            MiniGame.StartMiniGame(_lc.GameCamera.GetComponent<CameraControlsModule>());
         }
     }
 }

@@ -146,7 +146,9 @@ namespace _Project._Scripts.Gameplay.Path
                 }
             }
 
+            var distanceBefore = follower.CurrentPathDistance;
             follower.Direction = (Vector2) (follower.ControllerUpdate(deltaMove) / deltaMove);
+            if (follower.CurrentPathDistance < distanceBefore) OnMoveCycleFinished.Invoke(follower);
         }
 
         private void RandomizeChildrenPosOnPath()

@@ -101,8 +101,8 @@ namespace _Project._Scripts.Gameplay.UI
             {
                 if (_gm.IsBfg && LevelNumber > 20 && !_showHintCoroutineRunning)
                 {
-                     _levelProgress = _gm.ProfileService.GetLevelProgress(20);
-                     if (!_levelProgress.IsCompleted)
+                     var level20Progress = _gm.ProfileService.GetLevelProgress(20);
+                     if (!level20Progress.IsCompleted)
                      {
                          StartCoroutine(ShowHintCoroutine());
                          return;
