@@ -40,7 +40,6 @@ namespace _Project._Scripts.Tests
             Assert.True(Vector2.Distance(new Vector2(x, y), c.transform.position) < 1e-4f);
 
         private static float X(Component c) => c.transform.position.x;
-        private static float Y(Component c) => c.transform.position.y;
 
         [Fact]
         public void GroupReleasesWaitingWalkersOneByOneForAnIntervalOrAllAtOnceAndVariesTheSpeed()
@@ -101,7 +100,7 @@ namespace _Project._Scripts.Tests
             Assert.InRange(X(walker), 4.9f, 5.1f);
 
             Engine.Run(1);
-            Assert.Equal(4f, walker.Speed);
+            Assert.Equal(4f, walker.Animator.GetFloat("Speed"));
             Assert.True(collider.enabled);
             Engine.Run(0.5f);
             Assert.False(collider.enabled);
@@ -143,7 +142,7 @@ namespace _Project._Scripts.Tests
             Assert.False(volcano.HumanPool[1].gameObject.activeSelf);
             Assert.Equal(50, first.GetComponent<SortingGroup>().sortingOrder);
             Assert.True(volcano.ShonOutAudio.isPlaying);
-            Assert.True(Y(first) > 0);
+            Assert.True(first.transform.position.y > 0);
 
             Engine.Run(1.1f);
             Assert.True(volcano.HumanPool[1].gameObject.activeSelf);

@@ -161,11 +161,11 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Slider : Selectable
+    // Slider and Scrollbar: a value from 0 to 1 that raises onValueChanged when it changes.
+    public abstract class UnitValueControl : Selectable
     {
-        public class SliderEvent : UnityEvent<float> { }
         private float _value;
-        public SliderEvent onValueChanged { get; set; } = new SliderEvent();
+        public UnityEvent<float> onValueChanged { get; set; } = new UnityEvent<float>();
 
         public float value
         {
@@ -180,24 +180,9 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Scrollbar : Selectable
-    {
-        public class ScrollEvent : UnityEvent<float> { }
-        private float _value;
-        public ScrollEvent onValueChanged { get; set; } = new ScrollEvent();
+    public class Slider : UnitValueControl { }
 
-        public float value
-        {
-            get => _value;
-            set
-            {
-                var v = Mathf.Clamp01(value);
-                if (_value == v) return;
-                _value = v;
-                onValueChanged.Invoke(v);
-            }
-        }
-    }
+    public class Scrollbar : UnitValueControl { }
 
     public class ScrollRect : UIBehaviour
     {
