@@ -10,6 +10,7 @@ using _Project._Scripts.Gameplay.UI;
 using _Project._Scripts.Gameplay.UI.CE;
 using _Project._Scripts.Utils;
 using I2.Loc;
+using TMPro;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.UI;
@@ -103,8 +104,8 @@ namespace _Project._Scripts.Example
             panel.BgImage = panelRect.AddComponent<Image>();
             panel.LockedBG = BlankSprite("locked_bg");
             panel.UnlockedBG = BlankSprite("unlocked_bg");
-            panel.Title = UiObject("Title", panelRect.transform).AddComponent<Localize>();
-            panel.Description = UiObject("Description", panelRect.transform).AddComponent<Localize>();
+            panel.Title = UiObject("Title", panelRect.transform).AddComponent<TextMeshProUGUI>().gameObject.AddComponent<Localize>();
+            panel.Description = UiObject("Description", panelRect.transform).AddComponent<TextMeshProUGUI>().gameObject.AddComponent<Localize>();
 
             go.AddComponent<DisplayService>().MinWindowSize = new Vector2Int(1280, 720);
             go.AddComponent<AtlasLoader>();

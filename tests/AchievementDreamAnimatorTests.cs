@@ -22,7 +22,8 @@ namespace _Project._Scripts.Tests
             var profiles = Boot(Level).ProfileService;
             var panel = profiles.AchievementPanel.gameObject;
             var rect = (RectTransform)panel.transform.GetChild(0);
-            var title = panel.GetComponentInChildren<I2.Loc.Localize>(true);
+            var texts = panel.GetComponentsInChildren<TMPro.TMP_Text>(true);
+            var title = texts[0];
             var up = rect.anchoredPosition;
 
             new[] { "ach_unknown", "ach_l1", "ach_l2", "ach_l1" }.ToList().ForEach(profiles.UnlockAchievement);
@@ -32,11 +33,13 @@ namespace _Project._Scripts.Tests
             for (var frame = 0; frame < 60 * 20; frame++)
             {
                 Engine.Frame();
-                if (panel.activeSelf && shown.LastOrDefault() != title.Term) shown.Add(title.Term);
-                if (frame == 60 * 4) Assert.Equal(up.y - 150, rect.anchoredPosition.y, 2);
+                if (panel.activeSelf && shown.LastOrDefault() != title.text) shown.Add(title.text);
+                if (frame != 60 * 4) continue;
+                Assert.Equal(up.y - 150, rect.anchoredPosition.y, 2);
+                Assert.Equal("Complete level 1.", texts[1].text);
             }
 
-            Assert.Equal(new[] { "ach_l1", "ach_l2" }, shown);
+            Assert.Equal(new[] { "Level 1 Complete", "Level 2 Complete" }, shown);
             Assert.Equal(up.y, rect.anchoredPosition.y, 2);
             Assert.False(panel.activeSelf);
 
@@ -47,6 +50,8 @@ namespace _Project._Scripts.Tests
             Assert.False(profiles.IsAchievementUnlocked("ach_food"));
             counter.Execute();
             Assert.True(profiles.IsAchievementUnlocked("ach_food"));
+            Engine.Frame();
+            Assert.Equal(("Food Lover", "Click the food 5 times."), (title.text, texts[1].text));
 
             var others = profiles.AchievementsList.Achievements.Select(a => a.name).Where(n => !profiles.IsAchievementUnlocked(n) && n != "ach_all_achievements").ToList();
             others.Skip(1).ToList().ForEach(profiles.UnlockAchievement);

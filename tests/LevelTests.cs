@@ -87,6 +87,7 @@ namespace _Project._Scripts.Tests
                 l.Persisted(cap);
                 var timeline = (TimelineAsset)l.Set("hats", 10f, hat, cap).AnimationDirector.playableAsset;
                 timeline.CreateTrack<TrackAsset>().CreateClip(cutsceneEnd, 9, 1);
+                l.Set("tools", 1f, l.Findable("saw", new Vector2(-4, 2)), l.Findable("nail", new Vector2(4, 3)));
                 l.Collectable("coin", new Vector2(0, 2));
                 alternative = l.Clickable("sign", new Vector2(-5, 0)).GetComponent<SpriteRenderer>();
                 alternative.tag = ColorSchemesSO.AlternativeColorTag;
@@ -113,7 +114,7 @@ namespace _Project._Scripts.Tests
             Assert.True(_level.Music.isPlaying);
             gm.SoundService.GameMixer.GetFloat("SfxVolume", out var sfx);
             Assert.Equal(gm.ProfileService.CommonGameData.Settings.SoundSettings.SfxVolume, sfx);
-            Assert.Equal((true, "hint-cup"), (_level.Hint.gameObject.activeSelf, _level.HintTerm));
+            Assert.Equal((true, "hint-saw"), (_level.Hint.gameObject.activeSelf, _level.HintTerm));
         }
 
         [Fact]
@@ -234,7 +235,9 @@ namespace _Project._Scripts.Tests
                 set = l.Set("dishes", 1f, cup, mug);
                 set.AnimationDelays[mug] = 0.5f;
                 set.OnSetCompleted.AddListener(() => completed++);
+                l.Set("tools", 1f, l.Findable("saw", new Vector2(-4, 2)), l.Findable("nail", new Vector2(4, 2)), l.Findable("axe", new Vector2(0, 3)));
             });
+            Assert.Equal((State.MainGameplay, 2), (LevelState, _level.FindablesBar.GetComponentsInChildren<SetUi>().Length));
             var slots = _level.FindablesBar.GetComponentInChildren<SetUi>().GetAllContentTransforms();
             bool Marked(int i) => slots[i].Find("Found").gameObject.activeSelf;
 

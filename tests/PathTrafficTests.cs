@@ -57,6 +57,22 @@ namespace _Project._Scripts.Tests
             });
         }
 
+        /// <summary>A spawner on the path, auto-spawning a follower prefab with that speed.</summary>
+        private static PathSpawner AddSpawner(PathController path, float speed)
+        {
+            var car = new GameObject("Car");
+            car.SetActive(false);
+            car.AddComponent<Animator>();
+            car.AddComponent<SortingGroup>();
+            car.AddComponent<PathFollower>().InitialSpeed = speed;
+            Engine.AddAsset("Car", car);
+            var spawner = path.gameObject.AddComponent<PathSpawner>();
+            spawner.SpawnTransform = path.transform;
+            spawner.followerToSpawn = car.GetComponent<PathFollower>();
+            spawner.AutoSpawn = true;
+            return spawner;
+        }
+
         private static float X(Component c) => c.transform.position.x;
 
         private static int FollowersCount => Object.FindObjectsOfType<PathFollower>().Length;
@@ -65,17 +81,9 @@ namespace _Project._Scripts.Tests
         public void SpawnerSendsFollowersRoundThePathAndRetiresThemAfterTheirLaps()
         {
             var path = BuildPath(9);
-            var car = new GameObject("Car");
-            car.SetActive(false);
-            car.AddComponent<Animator>();
-            car.AddComponent<PathFollower>().InitialSpeed = 4;
-            Engine.AddAsset("Car", car);
-            var spawner = path.gameObject.AddComponent<PathSpawner>();
-            spawner.SpawnTransform = path.transform;
-            spawner.followerToSpawn = car.GetComponent<PathFollower>();
+            var spawner = AddSpawner(path, 4);
             spawner.MaxConcurrentFollowers = 2;
             spawner.FollowerLifecycles = 2;
-            spawner.AutoSpawn = true;
             spawner.AutoSpawnCooldown = 1;
             path.gameObject.SetActive(true);
 
@@ -149,10 +157,11 @@ namespace _Project._Scripts.Tests
             stop.WaitTime = 1;
             stop.DisableAnimator = true;
             AddChild<PathEvent_Teleport>(path, "Teleport", 16).WaitTime = 0.5f;
-            var follower = AddFollower(path, 0, 2);
+            AddSpawner(path, 2).MaxConcurrentFollowers = 1;
             path.gameObject.SetActive(true);
 
             Engine.Run(1.5f);
+            var follower = Object.FindObjectOfType<PathFollower>();
             Assert.InRange(follower.Speed, 2.1f, 3.9f);
             Engine.Run(1);
             Assert.Equal(4f, follower.Speed);

@@ -286,7 +286,7 @@ namespace _Project._Scripts.Gameplay
 
             var groupedSets = AllFindableObjects
                 .GroupBy(f => f.FindableSet)
-                .OrderByDescending(s => s.Key);
+                .OrderByDescending(s => s.Key != null);
             var findableSets = new List<FindableSet>();
             foreach (var set in groupedSets)
             {

@@ -31,6 +31,7 @@ namespace _Project._Scripts.Gameplay.Path
 
         public void AddFollower(PathFollower follower)
         {
+            follower.PathController = this;
             follower.SetVertexPath(Path.path);
             if (!_followers.Contains(follower))
             {
