@@ -211,6 +211,7 @@ namespace _Project._Scripts.Tests
                 Engine.Run(0.6f);
                 Assert.Equal(kind == 1 ? "hint-min-objects" : "hint-target-objects", next.HintUi.GetComponent<Localize>().Term);
                 if (kind == 1) Assert.Equal(-_level.UiOf(a).transform.localPosition.x, _level.FindablesBar.anchoredPosition.x, 3);
+                if (kind == 1) Assert.Equal("hint-a", _level.HintTerm);
 
                 foreach (var (findable, completed) in new[] { (a, false), (b, kind == 1), (c, true) })
                 {
@@ -237,8 +238,11 @@ namespace _Project._Scripts.Tests
                 set.OnSetCompleted.AddListener(() => completed++);
                 l.Set("tools", 1f, l.Findable("saw", new Vector2(-4, 2)), l.Findable("nail", new Vector2(4, 2)), l.Findable("axe", new Vector2(0, 3)));
             });
-            Assert.Equal((State.MainGameplay, 2), (LevelState, _level.FindablesBar.GetComponentsInChildren<SetUi>().Length));
-            var slots = _level.FindablesBar.GetComponentInChildren<SetUi>().GetAllContentTransforms();
+            var setUis = _level.FindablesBar.GetComponentsInChildren<SetUi>();
+            Assert.Equal(State.MainGameplay, LevelState);
+            Assert.Equal(new[] { 220f, 330f }, setUis.Select(ui => ((RectTransform)ui.transform).sizeDelta.x));
+            var slots = setUis[0].GetAllContentTransforms();
+            Assert.Same(mug.GetComponent<SpriteRenderer>().sprite, slots[1].GetComponentInChildren<SpriteRenderer>().sprite);
             bool Marked(int i) => slots[i].Find("Found").gameObject.activeSelf;
 
             ClickOn(cup);

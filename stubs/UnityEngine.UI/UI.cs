@@ -1,5 +1,6 @@
 // Stand-in for Unity UI (UnityEngine.UI, UnityEngine.EventSystems): the controls keep their values
-// and raise their events when a value changes; Button and Toggle answer OnPointerClick;
+// and raise their events when a value changes (ScrollRect when its content moves); Button and
+// Toggle answer OnPointerClick; a RectTransform's anchoredPosition places it in its parent;
 // GraphicRaycaster returns the active raycast-target graphics of its canvas under the point.
 using System;
 using System.Collections.Generic;
@@ -42,13 +43,31 @@ namespace UnityEngine
 {
     public class RectTransform : Transform
     {
-        public Vector2 anchoredPosition { get; set; }
+        /// <summary>The pivot's place relative to where the anchors put it in the parent's rect.</summary>
+        public Vector2 anchoredPosition
+        {
+            get => (Vector2)localPosition - AnchorReference;
+            set => localPosition = new Vector3(value.x + AnchorReference.x, value.y + AnchorReference.y, localPosition.z);
+        }
+
         public Vector2 sizeDelta { get; set; }
         public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
 
         public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
+
+        // Between split anchors the reference point lies where the pivot puts it.
+        private Vector2 AnchorReference
+        {
+            get
+            {
+                if (!(parent is RectTransform p)) return Vector2.zero;
+                var r = p.rect;
+                return new Vector2(r.x + r.width * Mathf.Lerp(anchorMin.x, anchorMax.x, pivot.x),
+                    r.y + r.height * Mathf.Lerp(anchorMin.y, anchorMax.y, pivot.y));
+            }
+        }
 
         public void GetWorldCorners(Vector3[] corners)
         {
@@ -61,7 +80,6 @@ namespace UnityEngine
 
         internal void CopyRect(RectTransform src)
         {
-            anchoredPosition = src.anchoredPosition;
             sizeDelta = src.sizeDelta;
             anchorMin = src.anchorMin;
             anchorMax = src.anchorMax;
@@ -90,7 +108,8 @@ namespace UnityEngine
 
     public class CanvasGroup : Behaviour
     {
-        public float alpha { get; set; } = 1f;
+        [SerializeField] private float _alpha = 1f;
+        public float alpha { get => _alpha; set => _alpha = value; }
     }
 }
 
@@ -98,31 +117,38 @@ namespace UnityEngine.UI
 {
     public class Graphic : UIBehaviour
     {
-        public virtual Color color { get; set; } = Color.white;
-        public bool raycastTarget { get; set; } = true;
-        public virtual Material material { get; set; }
+        [SerializeField] private Color _color = Color.white;
+        [SerializeField] private bool _raycastTarget = true;
+        [SerializeField] private Material _material;
+        public virtual Color color { get => _color; set => _color = value; }
+        public bool raycastTarget { get => _raycastTarget; set => _raycastTarget = value; }
+        public virtual Material material { get => _material; set => _material = value; }
     }
 
     public class MaskableGraphic : Graphic { }
 
     public class Image : MaskableGraphic
     {
-        public Sprite sprite { get; set; }
+        [SerializeField] private Sprite _sprite;
+        public Sprite sprite { get => _sprite; set => _sprite = value; }
     }
 
     public class RawImage : MaskableGraphic
     {
-        public Texture texture { get; set; }
+        [SerializeField] private Texture _texture;
+        public Texture texture { get => _texture; set => _texture = value; }
     }
 
     public class Text : MaskableGraphic
     {
-        public string text { get; set; }
+        [SerializeField] private string _text;
+        public string text { get => _text; set => _text = value; }
     }
 
     public class Selectable : UIBehaviour
     {
-        public bool interactable { get; set; } = true;
+        [SerializeField] private bool _interactable = true;
+        public bool interactable { get => _interactable; set => _interactable = value; }
         public static Selectable Selected { get; private set; }
         public virtual void Select() => Selected = this;
     }
@@ -184,11 +210,21 @@ namespace UnityEngine.UI
 
     public class Scrollbar : UnitValueControl { }
 
+    /// <summary>Raises onValueChanged once a frame when its content has moved, as Unity does.</summary>
     public class ScrollRect : UIBehaviour
     {
         public class ScrollRectEvent : UnityEvent<Vector2> { }
         private Vector2 _normalizedPosition;
+        private Vector2 _contentPosition;
+        public RectTransform content;
         public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
+
+        private void LateUpdate()
+        {
+            if (content == null || content.anchoredPosition == _contentPosition) return;
+            _contentPosition = content.anchoredPosition;
+            onValueChanged.Invoke(_normalizedPosition);
+        }
 
         public Vector2 normalizedPosition
         {
@@ -204,8 +240,10 @@ namespace UnityEngine.UI
 
     public class LayoutElement : UIBehaviour
     {
-        public float minWidth { get; set; } = -1;
-        public float preferredWidth { get; set; } = -1;
+        [SerializeField] private float _minWidth = -1;
+        [SerializeField] private float _preferredWidth = -1;
+        public float minWidth { get => _minWidth; set => _minWidth = value; }
+        public float preferredWidth { get => _preferredWidth; set => _preferredWidth = value; }
     }
 
     public class LayoutGroup : UIBehaviour { }

@@ -143,7 +143,7 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        private bool _enabled = true;
+        [SerializeField] private bool _enabled = true;
         internal bool _isEnabledLive;
         internal bool _started;
 

@@ -37,8 +37,10 @@ namespace UnityEngine
 
     public abstract class Collider2D : Behaviour
     {
-        public Vector2 offset { get; set; }
-        public bool isTrigger { get; set; }
+        [SerializeField] private Vector2 _offset;
+        [SerializeField] private bool _isTrigger;
+        public Vector2 offset { get => _offset; set => _offset = value; }
+        public bool isTrigger { get => _isTrigger; set => _isTrigger = value; }
 
         public Vector2 Center => transform.TransformPoint(offset);
 
@@ -62,7 +64,8 @@ namespace UnityEngine
 
     public class BoxCollider2D : Collider2D
     {
-        public Vector2 size { get; set; } = Vector2.one;
+        [SerializeField] private Vector2 _size = Vector2.one;
+        public Vector2 size { get => _size; set => _size = value; }
 
         public override Bounds bounds
         {
@@ -83,7 +86,8 @@ namespace UnityEngine
 
     public class CircleCollider2D : Collider2D
     {
-        public float radius { get; set; } = 0.5f;
+        [SerializeField] private float _radius = 0.5f;
+        public float radius { get => _radius; set => _radius = value; }
         private float WorldRadius => radius * Mathf.Max(Mathf.Abs(transform.lossyScale.x), Mathf.Abs(transform.lossyScale.y));
         public override Bounds bounds => new Bounds(Center, new Vector3(WorldRadius * 2, WorldRadius * 2, 0));
         public override bool OverlapPoint(Vector2 point) => Vector2.Distance(point, Center) <= WorldRadius;
@@ -91,7 +95,8 @@ namespace UnityEngine
 
     public class PolygonCollider2D : Collider2D
     {
-        public Vector2[] points { get; set; } = new Vector2[0];
+        [SerializeField] private Vector2[] _points = new Vector2[0];
+        public Vector2[] points { get => _points; set => _points = value; }
 
         private Vector2[] WorldPoints => points.Select(p => (Vector2)transform.TransformPoint(p + offset)).ToArray();
 

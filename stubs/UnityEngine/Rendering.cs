@@ -10,17 +10,19 @@ namespace UnityEngine
 {
     public class Renderer : Component
     {
-        private bool _enabled = true;
+        [SerializeField] private bool _enabled = true;
         private bool _isVisible;
         private MaterialPropertyBlock _block = new MaterialPropertyBlock();
 
         [SerializeField] private Material m_Material;
+        [SerializeField] private int _sortingOrder;
+        [SerializeField] private string _sortingLayerName = "Default";
 
         public bool enabled { get => _enabled; set => _enabled = value; }
         public Material sharedMaterial { get => m_Material; set => m_Material = value; }
         public Material material { get => sharedMaterial; set => sharedMaterial = value; }
-        public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
+        public int sortingOrder { get => _sortingOrder; set => _sortingOrder = value; }
+        public string sortingLayerName { get => _sortingLayerName; set => _sortingLayerName = value; }
         public Bounds bounds => new Bounds(transform.position, Vector3.one);
 
         public bool isVisible => _isVisible;
@@ -45,16 +47,23 @@ namespace UnityEngine
 
     public class SpriteRenderer : Renderer
     {
-        public Sprite sprite { get; set; }
-        public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
-        public SpriteMaskInteraction maskInteraction { get; set; }
+        [SerializeField] private Sprite _sprite;
+        [SerializeField] private Color _color = Color.white;
+        [SerializeField] private bool _flipX;
+        [SerializeField] private bool _flipY;
+        [SerializeField] private SpriteMaskInteraction _maskInteraction;
+
+        public Sprite sprite { get => _sprite; set => _sprite = value; }
+        public Color color { get => _color; set => _color = value; }
+        public bool flipX { get => _flipX; set => _flipX = value; }
+        public bool flipY { get => _flipY; set => _flipY = value; }
+        public SpriteMaskInteraction maskInteraction { get => _maskInteraction; set => _maskInteraction = value; }
     }
 
     public class SpriteMask : Renderer
     {
-        public Sprite sprite { get; set; }
+        [SerializeField] private Sprite _sprite;
+        public Sprite sprite { get => _sprite; set => _sprite = value; }
     }
 
     public class MaterialPropertyBlock
@@ -168,8 +177,10 @@ namespace UnityEngine.Rendering
 {
     public class SortingGroup : Behaviour
     {
-        public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
+        [SerializeField] private int _sortingOrder;
+        [SerializeField] private string _sortingLayerName = "Default";
+        public int sortingOrder { get => _sortingOrder; set => _sortingOrder = value; }
+        public string sortingLayerName { get => _sortingLayerName; set => _sortingLayerName = value; }
     }
 }
 

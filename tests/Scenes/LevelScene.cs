@@ -2,7 +2,7 @@
  * A level scene as Level_NN holds it. Boot into another scene, then Load the level: `populate` adds
  * its objects before the LevelController wakes; Engine.Run(StartSeconds) reaches gameplay. Screen
  * 1920x1080; the camera starts at (0, 0), size 5 (world x -8.9..8.9, y -5..5); the interface bar
- * covers world y below -3.1.
+ * slides in to cover world y below -3.1.
  */
 using System;
 using System.IO;
@@ -106,10 +106,10 @@ namespace _Project._Scripts.Tests
             ui.AddComponent<Canvas>();
             SetField(s.Input, "_graphicRaycaster", ui.AddComponent<GraphicRaycaster>());
             var li = s.Interface = ui.AddComponent<LevelInterface>();
-            var bar = (RectTransform)At(Img("Bar", ui.transform, 1920, 200), 0, -440).transform;
+            var bar = (RectTransform)At(Img("Bar", ui.transform, 1920, 200), 0, -640).transform;
             var scroll = At(Prefabs.UiObject("Scroll", bar, 1400, 200), -160, 0);
-            scroll.AddComponent<ScrollRect>();
             s.FindablesBar = (RectTransform)Prefabs.UiObject("Findables", scroll.transform, 1400, 200).transform;
+            scroll.AddComponent<ScrollRect>().content = s.FindablesBar;
             Prefabs.UiObject("margin_left", s.FindablesBar, 20, 200);
             Prefabs.UiObject("margin_right", s.FindablesBar, 20, 200);
             s.Hint = HintBox(ui.transform, 0, -300);
