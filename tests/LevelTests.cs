@@ -210,8 +210,11 @@ namespace _Project._Scripts.Tests
                 ClickUi(next);
                 Engine.Run(0.6f);
                 Assert.Equal(kind == 1 ? "hint-min-objects" : "hint-target-objects", next.HintUi.GetComponent<Localize>().Term);
-                if (kind == 1) Assert.Equal(-_level.UiOf(a).transform.localPosition.x, _level.FindablesBar.anchoredPosition.x, 3);
-                if (kind == 1) Assert.Equal("hint-a", _level.HintTerm);
+                if (kind == 1)
+                {
+                    Assert.Equal(-_level.UiOf(a).transform.localPosition.x, _level.FindablesBar.anchoredPosition.x, 3);
+                    Assert.Equal("hint-a", _level.HintTerm);
+                }
 
                 foreach (var (findable, completed) in new[] { (a, false), (b, kind == 1), (c, true) })
                 {

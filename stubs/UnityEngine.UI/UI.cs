@@ -47,7 +47,11 @@ namespace UnityEngine
         public Vector2 anchoredPosition
         {
             get => (Vector2)localPosition - AnchorReference;
-            set => localPosition = new Vector3(value.x + AnchorReference.x, value.y + AnchorReference.y, localPosition.z);
+            set
+            {
+                var p = value + AnchorReference;
+                localPosition = new Vector3(p.x, p.y, localPosition.z);
+            }
         }
 
         public Vector2 sizeDelta { get; set; }
