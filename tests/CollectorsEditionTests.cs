@@ -128,12 +128,17 @@ namespace _Project._Scripts.Tests
             profiles.CurrentProfile.Achievements["ach_l1"] = true;
             WriteSource("OST/track0.mp3", "theme");
             WriteSource("Wallpapers/harbour.png", "harbour");
+            profiles.AchievementPanel.GetComponentInChildren<AchievementPanel>(true).Image.gameObject.AddComponent<ImageMaterialSetter>();
 
             _window.Open();
             Assert.Equal(new[] { true, false, false }, _contents.Select(c => c.activeSelf));
             var panels = _achContent.GetComponentsInChildren<AchievementPanel>();
             Assert.Equal(profiles.AchievementsList.Achievements.Count, panels.Length);
             Assert.Equal(("ach_l1", "ach_l1", "unlocked_bg"), (panels[0].Title.Term, panels[0].Image.sprite.name, panels[0].BgImage.sprite.name));
+            // The list woke before it had a colour scheme; the one set later reaches its panels.
+            var scheme = GameManager.Instance.ColorSchemes.ColorSchemes_[0].NightScheme;
+            _achContent.parent.GetComponent<AchievementsList>().SetMaterial(scheme);
+            Assert.Same(scheme.Material, panels[0].Image.material);
             profiles.CreateProfile("Second");
             Assert.Equal(("ach_l1_locked", "locked_bg"), (panels[0].Image.sprite.name, panels[0].BgImage.sprite.name));
 

@@ -115,6 +115,11 @@ namespace _Project._Scripts.Tests
             Assert.Equal(new Vector2(8, 1), (Vector2)walker.position);
             Assert.Null(walker.GetComponentInChildren<ParticleSystem>());
             Assert.Equal(LevelController.LevelState.MainGameplay, level.Level.CurrentLevelState);
+
+            // A cutscene run at once over a playing one leaves the level unlocked.
+            level.Level.PlayCutscene(director);
+            level.Level.PlayCutscene(director, 0, true);
+            Assert.Equal(LevelController.LevelState.MainGameplay, level.Level.CurrentLevelState);
         }
     }
 }

@@ -125,6 +125,20 @@ namespace _Project._Scripts.Tests
             slave.gameObject.SetActive(true);
             Assert.Equal(master.timeSamples, slave.timeSamples);
             Assert.InRange(slave.timeSamples, 2900, 3100);
+            // A slave that wakes before its master still joins it.
+            var band = Inactive("Band");
+            var early = Inactive("EarlySlave", band.transform).AddComponent<AudioSource>();
+            early.clip = clip;
+            early.gameObject.AddComponent<AudioSlave>();
+            early.gameObject.SetActive(true);
+            var late = Inactive("LateMaster", band.transform).AddComponent<AudioSource>();
+            late.clip = clip;
+            late.timeSamples = 2000;
+            late.gameObject.AddComponent<AudioMaster>();
+            late.gameObject.SetActive(true);
+            master.gameObject.SetActive(false);
+            band.SetActive(true);
+            Assert.Equal(2000, early.timeSamples);
 
             var prefab = new GameObject("ClipButton", typeof(AudioSource));
             new GameObject("Label", typeof(Text)).transform.SetParent(prefab.transform);

@@ -113,7 +113,7 @@ namespace _Project._Scripts.Tests
 
             Assert.True(_level.Music.isPlaying);
             gm.SoundService.GameMixer.GetFloat("SfxVolume", out var sfx);
-            Assert.Equal(gm.ProfileService.CommonGameData.Settings.SoundSettings.SfxVolume, sfx);
+            Assert.Equal(0f, sfx);
             Assert.Equal((true, "hint-saw"), (_level.Hint.gameObject.activeSelf, _level.HintTerm));
         }
 
@@ -325,6 +325,12 @@ namespace _Project._Scripts.Tests
             Engine.Run(0.6f);
             Assert.Equal((true, "hint-hat"), (_level.Hint.gameObject.activeSelf, _level.HintTerm));
             Assert.Equal(-hatUi.transform.localPosition.x, _level.FindablesBar.anchoredPosition.x, 3);
+            // A hint asked for while it fades out fades back in full.
+            Tap(EmptySpot);
+            Engine.Run(0.2f);
+            ClickUi(hatUi);
+            Engine.Run(0.6f);
+            Assert.Equal((true, 1f), (_level.Hint.gameObject.activeSelf, _level.Hint.GetComponent<CanvasGroup>().alpha));
 
             Input.SetKey(KeyCode.LeftShift, true);
             ClickUi(_level.FindablesBar.GetComponentInChildren<SetUi>().GetContentTransformByFindableIndex(1));
@@ -335,6 +341,12 @@ namespace _Project._Scripts.Tests
             Assert.True(_level.Collectables.HintRect.gameObject.activeSelf);
             Assert.Equal("hint-collectables", _level.Collectables.HintRect.GetComponent<Localize>().Term);
             Assert.Equal((Vector2)coin.transform.position, (Vector2)_level.Camera.transform.position);
+
+            // A collectable found during a findable's found animation ends that animation.
+            ClickOn(hat);
+            ClickOn(coin);
+            Engine.Run(2.1f);
+            Assert.False(_level.Level.ObjectFoundAnimator.gameObject.activeSelf);
         }
 
         [Fact]

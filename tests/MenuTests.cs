@@ -174,6 +174,8 @@ namespace _Project._Scripts.Tests
             Engine.Run(1.6f);
             AssertRails(0, 200, 4);
             Assert.Equal((true, false, Menu.RailSfx), (Menu.Controller.MainMenuUi.activeSelf, Menu.Controller.CardsGalleryUi.activeSelf, gm.SoundService.OneShotAudioSource.LastOneShot));
+            Menu.Controller.LevelsRail[0].ScrollOutInstantly();
+            Assert.Equal(200f, X(Menu.Levels[1]), 2);
 
             gm.ProfileService.CreateProfile("Bob");
             Assert.All(Covers(), Assert.True);

@@ -62,7 +62,7 @@ namespace _Project._Scripts.Tests
         {
             var game = InactiveChild<RockBandMinigame>("RockBand", null);
             var go = game.gameObject;
-            game.Settings = new RockBandGameSettings { LivesCount = 2, InitialNotesSpeed = 0.1f, InitialNotesPerSecond = 2, DifficultyGrowthTimeout = 100, NotesLiveDistance = 1 };
+            game.Settings = new RockBandGameSettings { LivesCount = 2, InitialNotesSpeed = 6, InitialNotesPerSecond = 2, DifficultyGrowthTimeout = 100, NotesLiveDistance = 1 };
             game.MiniGameAudio = go.AddComponent<AudioSource>();
             game.MiniGameAudio.playOnAwake = false;
             game.MiniGameAudio.clip = AudioClip.Create("song", 44100 * 60, 1, 44100, false);
@@ -70,7 +70,7 @@ namespace _Project._Scripts.Tests
             game.LivesDisplay = Lives(go.transform);
             game.Musicians = new List<Animator> { Child("Drummer", go.transform).AddComponent<Animator>() };
             game.Fans = new List<Animator> { Child("Fan", go.transform).AddComponent<Animator>() };
-            game.NoteSpawnPoints = SpawnPoints(go.transform);
+            game.NoteSpawnPoints = SpawnPoints(go.transform).Take(1).ToList();
             game.NotesPool = Notes(go.transform, 3);
             game.NoteCollectedParticles = Child("Particles", go.transform).AddComponent<ParticleSystem>();
             go.SetActive(true);
@@ -153,7 +153,7 @@ namespace _Project._Scripts.Tests
         public void FlyingNotesSpawnTurnByTurnAndFlyUpUntilTheirDistance()
         {
             var notes = InactiveChild<FlyingNotes>("FlyingNotes", null);
-            notes.InitialNotesSpeed = 0.1f;
+            notes.InitialNotesSpeed = 6;
             notes.InitialNotesPerSecond = 1;
             notes.NotesLiveDistance = 1;
             notes.NoteSpawnPoints = SpawnPoints(notes.transform);
@@ -173,6 +173,11 @@ namespace _Project._Scripts.Tests
             Engine.Run(0.5f);
             var second = Assert.Single(notes.NotesPool, n => n.gameObject.activeSelf);
             Assert.Equal(-spawnX, second.transform.position.x);
+
+            // With one spawn point left, the notes go on spawning there.
+            notes.NoteSpawnPoints.RemoveAt(1);
+            Engine.Run(1f);
+            Assert.Equal(-1f, Assert.Single(notes.NotesPool, n => n.gameObject.activeSelf).transform.position.x);
         }
 
         [Fact]
@@ -197,7 +202,10 @@ namespace _Project._Scripts.Tests
             Assert.True(band.NoteCollectedParticles.isPlaying);
             Assert.Equal(note.transform.position, band.NoteCollectedParticles.transform.position);
 
-            Engine.Run(0.7f);
+            // A shown target takes hits only once it is half way up.
+            Engine.Run(0.5f);
+            Assert.DoesNotContain(shooting.Targets, t => t.GetComponent<Collider2D>().enabled);
+            Engine.Run(0.2f);
             Assert.Equal(new[] { Active, Inactive }, LifeColors(band.LivesDisplay));
             var target = Assert.Single(shooting.Targets, t => !t.IsHidden);
             target.Execute();
@@ -211,9 +219,9 @@ namespace _Project._Scripts.Tests
             Assert.Equal((true, -1f), (target.IsHidden, target.transform.position.y));
             Assert.Equal(new[] { Active, Active }, LifeColors(shooting.LivesDisplay));
 
-            Engine.Run(1.2f);
+            Engine.Run(1.3f);
             Assert.Equal(new[] { Active, Inactive }, LifeColors(shooting.LivesDisplay));
-            Engine.Run(1f);
+            Engine.Run(1.1f);
             Assert.Equal(new[] { Inactive, Inactive }, LifeColors(shooting.LivesDisplay));
             Engine.Run(0.6f);
             Assert.All(shooting.Targets, t => Assert.Equal((false, 0f), (t.IsHidden, t.transform.position.y)));

@@ -117,6 +117,11 @@ namespace _Project._Scripts.Tests
             gm = Boot("MainMenu");
             Assert.Equal("Bob", gm.ProfileService.CurrentProfile.Name);
 
+            // A broken common data file is logged and the game starts with fresh common data.
+            Engine.Reset();
+            File.WriteAllText(Path.Combine(DataFolder(), "common.dat"), "broken");
+            Assert.Equal("Player", Boot("MainMenu").ProfileService.CurrentProfile.Name);
+
             Engine.Reset();
             gm = Boot("MainMenu", mode: GameMode.Demo);
             Assert.True(File.Exists(Path.Combine(gm.AppDataPath, "common_demo.dat")));

@@ -356,8 +356,16 @@ namespace _Project._Scripts.Core
                 return;
             }
 
-            var bytes = File.ReadAllBytes(filePath);
-            CommonGameData = SerializationUtility.DeserializeValue<CommonGameData>(bytes, DataFormat.Binary);
+            try
+            {
+                var bytes = File.ReadAllBytes(filePath);
+                CommonGameData = SerializationUtility.DeserializeValue<CommonGameData>(bytes, DataFormat.Binary);
+            }
+            catch (Exception e)
+            {
+                Debug.LogError($"Error occured: {e}, while trying to load common data.");
+                CommonGameData = new CommonGameData();
+            }
         }
 
         public void ApplyGameSettings()

@@ -64,12 +64,13 @@ namespace _Project._Scripts.Core
 
         public void UnMuteSfx()
         {
+            var sfxVolume = _gm.ProfileService.CommonGameData.Settings.SoundSettings.SfxVolume;
             DOTween.To(() =>
                 {
                     GameMixer.GetFloat(GameSfxVolumeParam, out var res);
                     return res;
                 }, x => GameMixer.SetFloat(GameSfxVolumeParam, x), 
-                _gm.ProfileService.CommonGameData.Settings.SoundSettings.SfxVolume, 0.5f);
+                sfxVolume > float.Epsilon ? 20f * Mathf.Log10(sfxVolume) : -144f, 0.5f);
         }
 
         public void UnMuteMusic()

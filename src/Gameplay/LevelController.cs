@@ -91,7 +91,12 @@ namespace _Project._Scripts.Gameplay
 
         public void PlayCutscene(PlayableDirector animationDirector, float animationDelay, bool skipPlay)
         {
-            if (_cutsceneCoroutine != null) StopCoroutine(_cutsceneCoroutine);
+            if (_cutsceneCoroutine != null)
+            {
+                StopCoroutine(_cutsceneCoroutine);
+                _cutsceneCoroutine = null;
+                if (skipPlay) CurrentLevelState = LevelState.MainGameplay;
+            }
             
             if (skipPlay) {
                 animationDirector.Play();
@@ -124,6 +129,7 @@ namespace _Project._Scripts.Gameplay
             }
 
             CurrentLevelState = LevelState.MainGameplay;
+            _cutsceneCoroutine = null;
         }
 
         public void OnCardFound(CardData cardData)
@@ -415,7 +421,11 @@ namespace _Project._Scripts.Gameplay
         private void ObjectFoundAnimation(GameObject go, bool isCollectable = false)
         {
             if (_foundAnimationCoroutine != null)
+            {
                 StopCoroutine(_foundAnimationCoroutine);
+                ObjectFoundAnimator.gameObject.SetActive(false);
+                CollectableObjectFoundAnimator.gameObject.SetActive(false);
+            }
             
             ObjectFoundAudio.Play();
 

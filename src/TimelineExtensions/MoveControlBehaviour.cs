@@ -28,7 +28,7 @@ namespace _Project._Scripts.TimelineExtensions
             var velocityNormalized = velocity.normalized;
             // For example, 4 units away with 2 seconds left gives speed 2, and a 0.02 s frame
             // moves 0.04 units.
-            var speed = velocity.magnitude / remainingTime;
+            var speed = remainingTime > 0 ? velocity.magnitude / remainingTime : 0f;
             var deltaOffset = velocityNormalized * speed * info.deltaTime;
 
             CharacterAnimator.transform.Translate(deltaOffset);

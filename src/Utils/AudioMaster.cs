@@ -17,6 +17,7 @@ namespace _Project._Scripts.Utils
         public void Add(AudioSlave s)
         {
             _slaves.Add(s);
+            if (!Source) Source = GetComponent<AudioSource>();
             s.Source.timeSamples = Source.timeSamples;
         }
 

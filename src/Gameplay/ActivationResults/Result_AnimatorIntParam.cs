@@ -41,7 +41,7 @@ namespace _Project._Scripts.Gameplay.ActivationResults
         public override void ExecuteImmediately()
         {
             Execute();
-            Animator.Update(10);
+            if (Animator != null) Animator.Update(10);
         }
 
         private void ModifyParam()

@@ -28,6 +28,12 @@ namespace _Project._Scripts.Gameplay.ActivationResults
         {
             //taken from https://support.unity.com/hc/en-us/articles/115008125443-Best-Practices-for-Instantly-Reaching-a-State
             
+            if (Animator == null)
+            {
+                Execute();
+                return;
+            }
+
             var cullingModeCached = Animator.cullingMode;
             
             Animator.cullingMode = AnimatorCullingMode.AlwaysAnimate;

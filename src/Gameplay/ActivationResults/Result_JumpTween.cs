@@ -56,7 +56,7 @@ namespace _Project._Scripts.Gameplay.ActivationResults
                 });
             }
             
-            var endPos = transform.position + new Vector3(Direction.x, Direction.y, transform.position.z) * Length;
+            var endPos = transform.position + new Vector3(Direction.x, Direction.y, 0) * Length;
             _tweener = TargetTransform.DOJump(endPos, JumpPower, JumpsCount, Duration);
             
             //reverting
@@ -78,7 +78,7 @@ namespace _Project._Scripts.Gameplay.ActivationResults
         private void OnDrawGizmosSelected()
         {
             Gizmos.color = Color.blue;
-            var direction = transform.position + new Vector3(Direction.x, Direction.y, transform.position.z) * Length;
+            var direction = transform.position + new Vector3(Direction.x, Direction.y, 0) * Length;
             Gizmos.DrawLine(transform.position, direction);
         }
     }

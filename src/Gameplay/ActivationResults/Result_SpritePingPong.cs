@@ -41,6 +41,7 @@ namespace _Project._Scripts.Gameplay.ActivationResults
                 }
             }
 
+            _currentIndex = Mathf.Clamp(_currentIndex, 0, Sprites.Count - 1);
             TargetRenderer.sprite = Sprites[_currentIndex];
         }
         

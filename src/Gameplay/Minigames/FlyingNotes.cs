@@ -34,7 +34,7 @@ namespace _Project._Scripts.Gameplay.Minigames
         {
             _timer += Time.deltaTime;
             
-            var notesDistanceDelta = InitialNotesSpeed;
+            var notesDistanceDelta = InitialNotesSpeed * Time.deltaTime;
             NotesPool.FindAll(n => n.gameObject.activeSelf).ForEach(n =>
             {
                    n.transform.Translate(new Vector3(0, notesDistanceDelta));
@@ -78,7 +78,7 @@ namespace _Project._Scripts.Gameplay.Minigames
             {
                 spawnIndex = UnityEngine.Random.Range(0, NoteSpawnPoints.Count);
             }
-            while (spawnIndex == _lastSpawnPointIndex);
+            while (spawnIndex == _lastSpawnPointIndex && NoteSpawnPoints.Count > 1);
 
             Transform spawnPoint = NoteSpawnPoints[spawnIndex];
             _lastSpawnPointIndex = spawnIndex;

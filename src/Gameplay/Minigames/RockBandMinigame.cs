@@ -73,7 +73,7 @@ namespace _Project._Scripts.Gameplay.Minigames
         {
             _timer += Time.deltaTime;
             
-            var notesDistanceDelta = Settings.InitialNotesSpeed + Settings.SpeedGrowthStep * _difficultyLevel;
+            var notesDistanceDelta = (Settings.InitialNotesSpeed + Settings.SpeedGrowthStep * _difficultyLevel) * Time.deltaTime;
             NotesPool.FindAll(n => n.gameObject.activeSelf).ForEach(n =>
             {
                    n.transform.Translate(new Vector3(0, notesDistanceDelta));
@@ -127,7 +127,7 @@ namespace _Project._Scripts.Gameplay.Minigames
             {
                 spawnIndex = Random.Range(0, NoteSpawnPoints.Count);
             }
-            while (spawnIndex == _lastSpawnPointIndex);
+            while (spawnIndex == _lastSpawnPointIndex && NoteSpawnPoints.Count > 1);
 
             Transform spawnPoint = NoteSpawnPoints[spawnIndex];
             _lastSpawnPointIndex = spawnIndex;

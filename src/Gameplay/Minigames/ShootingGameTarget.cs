@@ -56,7 +56,7 @@ namespace _Project._Scripts.Gameplay.Minigames
             _showAnimation = transform.DOMoveY(_initialPos.y, ShowHideDuration).OnUpdate(() =>
             {
                 float hiddenPart = (_initialPos.y - transform.position.y) / HideDeltaY;
-                if (Lifetime > 0 && hiddenPart >= EnableColliderNormalizedTime)
+                if (Lifetime > 0 && 1 - hiddenPart >= EnableColliderNormalizedTime)
                 {
                     _collider2D.enabled = true;
                 }
@@ -65,6 +65,7 @@ namespace _Project._Scripts.Gameplay.Minigames
         
         public void Show()
         {
+            Lifetime = 0;
             IsHidden = false;
             _collider2D.enabled = false;
             transform.DOMoveY(_initialPos.y, ShowHideDuration);

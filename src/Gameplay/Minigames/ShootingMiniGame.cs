@@ -48,12 +48,14 @@ namespace _Project._Scripts.Gameplay.Minigames
         
         private void OnTargetHit(ShootingGameTarget target)
         {
+            if (_playCycleCoroutine == null) return;
             _score++;
             ScoreDisplay.SetScore(_score);
         }
 
         private void OnTargetLost(ShootingGameTarget target)
         {
+            if (_playCycleCoroutine == null) return;
             _currentLivesCount--;
             LivesDisplay.SetLives(_currentLivesCount);
         }

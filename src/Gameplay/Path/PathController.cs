@@ -148,7 +148,8 @@ namespace _Project._Scripts.Gameplay.Path
             }
 
             var distanceBefore = follower.CurrentPathDistance;
-            follower.Direction = (Vector2) (follower.ControllerUpdate(deltaMove) / deltaMove);
+            var offset = follower.ControllerUpdate(deltaMove);
+            if (deltaMove != 0) follower.Direction = (Vector2) (offset / deltaMove);
             if (follower.CurrentPathDistance < distanceBefore) OnMoveCycleFinished.Invoke(follower);
         }
 

@@ -36,7 +36,7 @@ namespace _Project._Scripts.Gameplay.Path
 
         private void Awake()
         {
-            CurrentPathDistance = _pathController.Path.path.GetClosestDistanceAlongPath(transform.position);
+            if (_pathController) CurrentPathDistance = _pathController.Path.path.GetClosestDistanceAlongPath(transform.position);
             IsBlockingPath = _isBlockingOnStart;
         }
 

@@ -28,7 +28,7 @@ namespace _Project._Scripts.Gameplay.Path
             set
             {
                 _speed = value;
-                Animator.SetFloat(PathFollower.SpeedParam, Speed);
+                if (Animator != null) Animator.SetFloat(PathFollower.SpeedParam, Speed);
             }
         }
 

@@ -44,7 +44,7 @@ namespace _Project._Scripts.Gameplay.Special {
       follower.PathController.RemoveFollower(follower);
 
       follower.GetComponent<UnityEngine.Rendering.SortingGroup>().sortingOrder += 100;
-      var pos = follower.transform.position + new Vector3(Direction.x, Direction.y, follower.transform.position.z) * Length;
+      var pos = follower.transform.position + new Vector3(Direction.x, Direction.y, 0) * Length;
 
       var tween = follower.transform.DOJump(pos, JumpPower, JumpsCount, Duration);
 

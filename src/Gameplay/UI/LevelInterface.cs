@@ -110,6 +110,7 @@ namespace _Project._Scripts.Gameplay.UI
             {
                 _hideHintTweener.Kill();
                 _hideHintTweener = null;
+                _hintRect.gameObject.SetActive(false);
             }
 
             SetHintTerm(hintTerm);

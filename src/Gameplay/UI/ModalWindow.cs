@@ -21,6 +21,7 @@ namespace _Project._Scripts.Gameplay.UI
         
         private Vector3 _initialPos;
         private bool _initialPosSet;
+        private Sequence _closeAnimation;
         
         public bool IsOpened => gameObject.activeSelf;
 
@@ -56,11 +57,11 @@ namespace _Project._Scripts.Gameplay.UI
 
         public void Close()
         {
-            if (IsOpened)
+            if (IsOpened && (_closeAnimation == null || !_closeAnimation.IsActive()))
             {
                 if (WindowTransform)
                 {
-                    var animation = DOTween.Sequence()
+                    _closeAnimation = DOTween.Sequence()
                         .Append(WindowTransform.DOLocalMove(_initialPos+_modalAnimationOffset, AnimationTime))
                         .Join(DOVirtual.DelayedCall(AnimationTime/2, ()=>OnClose.Invoke()))
                         .OnComplete(()=>gameObject.SetActive(false));

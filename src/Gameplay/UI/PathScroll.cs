@@ -80,8 +80,9 @@ namespace _Project._Scripts.Gameplay.UI
             float timeLeft = scrollDuration;
             while (timeLeft > 0)
             {
-                timeLeft -= Time.deltaTime;
-                float deltaScroll = -scrollDeltaAbsolute * (Time.deltaTime / scrollDuration);
+                float step = Mathf.Min(Time.deltaTime, timeLeft);
+                timeLeft -= step;
+                float deltaScroll = -scrollDeltaAbsolute * (step / scrollDuration);
                 Scroll(deltaScroll, false);
                 yield return null;
             }
@@ -89,7 +90,7 @@ namespace _Project._Scripts.Gameplay.UI
 
         public void ScrollOutInstantly()
         {
-            Scroll(_outDistance, false);
+            Scroll(_outDistance - _currentScroll, false);
         }
 
         public IEnumerator ScrollOutAnimation(float duration)

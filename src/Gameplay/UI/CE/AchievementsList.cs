@@ -42,6 +42,7 @@ namespace _Project._Scripts.Gameplay.UI.CE
                 
                 var panelTransform = panel.GetComponent<RectTransform>();
 
+                if (_colorScheme != null)
                 foreach (IUiMaterialSetter setter in panel.GetComponentsInChildren<IUiMaterialSetter>())
                 {
                     setter.SetMaterial(_colorScheme);
@@ -100,6 +101,11 @@ namespace _Project._Scripts.Gameplay.UI.CE
         public void SetMaterial(ColorSchemeData colorScheme)
         {
             _colorScheme = colorScheme;
+            foreach (var panel in _achPanels)
+            foreach (IUiMaterialSetter setter in panel.GetComponentsInChildren<IUiMaterialSetter>())
+            {
+                setter.SetMaterial(colorScheme);
+            }
         }
     }
 }

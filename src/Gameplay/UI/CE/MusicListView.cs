@@ -33,7 +33,7 @@ namespace _Project._Scripts.Gameplay.UI.CE {
       // Save it in a special save file directory for users
       string dstPath = Path.Combine(_gm.AudioSavePath, $"{trackTitle}");
 
-      dstPath = Path.ChangeExtension(dstPath, "mp3");
+      dstPath += ".mp3";
 
       if (!File.Exists(srcPath)) {
         throw new Exception($"Audio track file {srcPath} does not exists.");

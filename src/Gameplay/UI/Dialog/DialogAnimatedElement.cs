@@ -39,6 +39,7 @@ namespace _Project._Scripts.Gameplay.UI.Dialog
             }
 
             Animator.Play(animationName, 0, 0f);
+            Animator.Update(0f);
             return Animator.GetCurrentAnimatorStateInfo(0).length;
         }
         

@@ -258,16 +258,24 @@ namespace _Project._Scripts.Gameplay.UI.Dialog
                 case AnimatedElementTransitionType.Highlight:
                     Image[] images = element.gameObject.GetComponentsInChildren<Image>();
                     Color color = transition.HighlightEnabled ? Color.white : Color.grey;
-                    foreach (var image in images)
+                    Action highlight = () =>
                     {
-                        image.color = color;
-                    }
+                        foreach (var image in images)
+                        {
+                            image.color = color;
+                        }
+                    };
+                    if (transition.Delay > 0) s.Append(DOVirtual.DelayedCall(0, highlight.Invoke));
+                    else highlight();
                     break;
                 case AnimatedElementTransitionType.Hide:
-                    element.Hide();
+                    if (transition.Delay > 0) s.Append(DOVirtual.DelayedCall(0, element.Hide));
+                    else element.Hide();
                     break;
                 case AnimatedElementTransitionType.Flip:
-                    element.transform.localScale = Vector3.Scale(element.transform.localScale, new Vector3(-1, 1, 1));
+                    Action flip = () => element.transform.localScale = Vector3.Scale(element.transform.localScale, new Vector3(-1, 1, 1));
+                    if (transition.Delay > 0) s.Append(DOVirtual.DelayedCall(0, flip.Invoke));
+                    else flip();
                     break;
             }
             
