@@ -226,6 +226,13 @@ namespace _Project._Scripts.Gameplay.UI.Dialog
             {
                 s.AppendInterval(transition.Delay);
             }
+
+            // An instant change waits out the delay in the sequence; with no delay it happens at once.
+            void Change(Action change)
+            {
+                if (transition.Delay > 0) s.Append(DOVirtual.DelayedCall(0, change.Invoke));
+                else change();
+            }
             
             switch (transition.Type)
             {
@@ -258,24 +265,19 @@ namespace _Project._Scripts.Gameplay.UI.Dialog
                 case AnimatedElementTransitionType.Highlight:
                     Image[] images = element.gameObject.GetComponentsInChildren<Image>();
                     Color color = transition.HighlightEnabled ? Color.white : Color.grey;
-                    Action highlight = () =>
+                    Change(() =>
                     {
                         foreach (var image in images)
                         {
                             image.color = color;
                         }
-                    };
-                    if (transition.Delay > 0) s.Append(DOVirtual.DelayedCall(0, highlight.Invoke));
-                    else highlight();
+                    });
                     break;
                 case AnimatedElementTransitionType.Hide:
-                    if (transition.Delay > 0) s.Append(DOVirtual.DelayedCall(0, element.Hide));
-                    else element.Hide();
+                    Change(element.Hide);
                     break;
                 case AnimatedElementTransitionType.Flip:
-                    Action flip = () => element.transform.localScale = Vector3.Scale(element.transform.localScale, new Vector3(-1, 1, 1));
-                    if (transition.Delay > 0) s.Append(DOVirtual.DelayedCall(0, flip.Invoke));
-                    else flip();
+                    Change(() => element.transform.localScale = Vector3.Scale(element.transform.localScale, new Vector3(-1, 1, 1)));
                     break;
             }
             
