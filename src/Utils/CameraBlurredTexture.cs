@@ -64,5 +64,12 @@ namespace _Project._Scripts.Utils
             _gameCamera.targetTexture = null;
             _gameCamera.cullingMask |= 1 << LayerMask.NameToLayer("UI");
         }
+
+        private void OnDestroy()
+        {
+            Destroy(_tempTexture);
+            Destroy(_verticalMaterial);
+            Destroy(_horizontalMaterial);
+        }
     }
 }

@@ -21,9 +21,9 @@ namespace _Project._Scripts.Gameplay.ActivationResults
         public bool ChangeLayerWhileAnimating = true;
         
         private string _animationLayerName = "AboveDefault";
-        private string _defaultLayerName = "Default";
 
         private Dictionary<SortingGroup, int> _sortGroupToSortingOrderDict = new Dictionary<SortingGroup, int>();
+        private Dictionary<SortingGroup, string> _sortGroupToLayerNameDict = new Dictionary<SortingGroup, string>();
         
         private Sequence _tweener;
         
@@ -40,8 +40,9 @@ namespace _Project._Scripts.Gameplay.ActivationResults
                 var sorts = TargetTransform.GetComponentsInChildren<SortingGroup>();
                 foreach (var sort in sorts)
                 {
-                    //caching sorting order of the object
+                    //caching sorting order and layer of the object
                     _sortGroupToSortingOrderDict[sort] = sort.sortingOrder;
+                    _sortGroupToLayerNameDict[sort] = sort.sortingLayerName;
                 }
             }
             
@@ -69,7 +70,7 @@ namespace _Project._Scripts.Gameplay.ActivationResults
                         if (ChangeSortingWhileAnimating)
                             gr.sortingOrder = _sortGroupToSortingOrderDict[gr];
                         if (ChangeLayerWhileAnimating)
-                            gr.sortingLayerName = _defaultLayerName;
+                            gr.sortingLayerName = _sortGroupToLayerNameDict[gr];
                     });
                 });
             }

@@ -38,7 +38,7 @@ namespace _Project._Scripts.Gameplay.Minigames
             }
             for (var i = 0; i < DisplayRenderers.Count; i++)
             {
-                int digit = digits[i] - '0';
+                int digit = digits[digits.Length - DisplayRenderers.Count + i] - '0';
                 DisplayRenderers[i].sprite = DigitToSprite[digit];
             }
 

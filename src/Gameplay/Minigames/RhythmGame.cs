@@ -121,6 +121,6 @@ namespace _Project._Scripts.Gameplay.Minigames
             }
         }
         
-        private bool InputCheck() => Input.GetMouseButton(0) || Input.GetKeyDown(KeyCode.Space);
+        private bool InputCheck() => Input.GetMouseButtonDown(0) || Input.GetKeyDown(KeyCode.Space);
     }
 }
