@@ -11,7 +11,7 @@ using Xunit;
 
 namespace _Project._Scripts.Tests
 {
-    /// <summary>J17 achievements, J20 the dream mask, J27 the scriptable animator.</summary>
+    /// <summary>Achievements, the dream mask and the scriptable animator.</summary>
     public class AchievementDreamAnimatorTests : GameTest
     {
         private const string Level = "Level_01";

@@ -44,7 +44,7 @@ namespace _Project._Scripts.Tests
             return animator;
         }
 
-        // J28: animation, audio, scene and game helpers
+        // Animation, audio, scene and game helpers
 
         [Fact]
         public void AnimationHelpersPlaySfxSetSortingAndDriveTheAnimatorParameters()
@@ -258,7 +258,7 @@ namespace _Project._Scripts.Tests
             Assert.Equal(new[] { menu, menu }, given);
         }
 
-        // J29: edit-mode tools
+        // Edit-mode tools
 
         private static (Randomizer randomizer, List<SpriteRenderer> renderers) BuildRandomized(List<Sprite> sprites, int seed = 0)
         {
@@ -310,7 +310,7 @@ namespace _Project._Scripts.Tests
             Assert.True(clouds.Select(c => c.position.x).Distinct().Count() > 1);
         }
 
-        // J30: listener helper
+        // Listener helper
 
         private sealed class GalaxyListener : IDisposable
         {

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace _Project._Scripts.Tests
 {
-    /// <summary>J15: triggers, requirements, results, fallbacks, trigger layers and persistent results.</summary>
+    /// <summary>Triggers, requirements, results, fallbacks, trigger layers and persistent results.</summary>
     public class InteractiveObjectTests : GameTest
     {
         private const string Level = "Level_01";

@@ -18,7 +18,7 @@ using State = _Project._Scripts.Gameplay.LevelController.LevelState;
 
 namespace _Project._Scripts.Tests
 {
-    /// <summary>J08–J14: a level as a player plays it, in a scene built by <see cref="LevelScene"/>.</summary>
+    /// <summary>A level as a player plays it, in a scene built by <see cref="LevelScene"/>.</summary>
     public class LevelTests : GameTest
     {
         private static readonly Vector2 EmptySpot = new Vector2(960, 760);
@@ -69,7 +69,7 @@ namespace _Project._Scripts.Tests
         }
 
         [Fact]
-        public void J08_LevelStartGathersTheSceneRestoresItBuildsTheInterfacePaintsItAndStartsPlay()
+        public void LevelStartGathersTheSceneRestoresItBuildsTheInterfacePaintsItAndStartsPlay()
         {
             FindableObject cup = null;
             SpriteRenderer alternative = null, skipped = null;
@@ -118,7 +118,7 @@ namespace _Project._Scripts.Tests
         }
 
         [Fact]
-        public void J09_ClickedFindablesAreFoundAndSavedAndTheAllFoundWindowOpensAfterItsDelay()
+        public void ClickedFindablesAreFoundAndSavedAndTheAllFoundWindowOpensAfterItsDelay()
         {
             FindableObject cup = null;
             CollectableObject coin = null;
@@ -227,7 +227,7 @@ namespace _Project._Scripts.Tests
         }
 
         [Fact]
-        public void J10_ACompletedSetUpdatesItsUiAndPlaysItsCutsceneAfterTheLastObjectsDelay()
+        public void ACompletedSetUpdatesItsUiAndPlaysItsCutsceneAfterTheLastObjectsDelay()
         {
             FindableObject cup = null, mug = null;
             FindableSet set = null;
@@ -261,7 +261,7 @@ namespace _Project._Scripts.Tests
         }
 
         [Fact]
-        public void J11_CollectablesAndCardsShowTheirWindowsUntilAClickAndAreSaved()
+        public void CollectablesAndCardsShowTheirWindowsUntilAClickAndAreSaved()
         {
             CollectableObject coin = null, gem = null;
             Result_CardCollect card = null;
@@ -305,7 +305,7 @@ namespace _Project._Scripts.Tests
         }
 
         [Fact]
-        public void J12_InterfaceClicksShowHintsAndScrollAWorldClickHidesThemAndCheatShiftClicksMoveTheCamera()
+        public void InterfaceClicksShowHintsAndScrollAWorldClickHidesThemAndCheatShiftClicksMoveTheCamera()
         {
             FindableObject hat = null, mug = null;
             CollectableObject coin = null;
@@ -350,7 +350,7 @@ namespace _Project._Scripts.Tests
         }
 
         [Fact]
-        public void J13_DragKeysAndTheWheelMoveAndZoomTheCameraInsideItsBounds()
+        public void DragKeysAndTheWheelMoveAndZoomTheCameraInsideItsBounds()
         {
             var gm = BootLevel(_ => { });
             var camera = _level.Camera;
@@ -385,7 +385,7 @@ namespace _Project._Scripts.Tests
         }
 
         [Fact]
-        public void J14_EscPausesAndResumesResetClearsTheLevelAndCheatKeysChangeTheTimeScale()
+        public void EscPausesAndResumesResetClearsTheLevelAndCheatKeysChangeTheTimeScale()
         {
             FindableObject cup = null;
             BootLevel(l =>
