@@ -7,8 +7,6 @@
  */
 using PathCreation;
 using UnityEngine;
-using UnityEngine;
-using UnityEngine;
 
 public class VertexPathMoover : MonoBehaviour
 {
