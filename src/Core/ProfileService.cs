@@ -392,7 +392,7 @@ namespace _Project._Scripts.Core
 
         private GameSettings BuildNewGameSettings()
         {
-            var settings = new GameSettings
+            return new GameSettings
             {
                 LangCode = _gm.Config.DefaultLangCode,
                 ScreenSettings = new ScreenSettings()
@@ -405,8 +405,6 @@ namespace _Project._Scripts.Core
                     SfxVolume = 1f,
                 }
             };
-            
-            return settings;
         }
         public bool ChangeProfile(string selectedProfileName)
         {
@@ -491,8 +489,7 @@ namespace _Project._Scripts.Core
                     AchievementPanel.gameObject.SetActive(false);
                     if (_animationQueue.Count > 0)
                     {
-                        var res = _animationQueue.Dequeue();
-                        ShowAchievementPanel(res);
+                        ShowAchievementPanel(_animationQueue.Dequeue());
                     }
                 });
         }

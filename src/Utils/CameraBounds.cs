@@ -23,7 +23,7 @@ namespace _Project._Scripts.Utils
 
             var myTransform = transform;
             var myPos = myTransform.position;
-            var topRightPoint = TopRightPoint.x;
+            var topRightPointX = TopRightPoint.x;
             var bottomLeftPointX = myPos.x;
 
             var topRightPointY = TopRightPoint.y;
@@ -34,7 +34,7 @@ namespace _Project._Scripts.Utils
                 var child = myTransform.GetChild(i);
                 // With position (0, 0) and TopRightPoint (10, 5), children land with x between 0
                 // and 10 and y between 0 and 5.
-                var childPosX = Random.Range(bottomLeftPointX, topRightPoint);
+                var childPosX = Random.Range(bottomLeftPointX, topRightPointX);
                 var childPosY = Random.Range(bottomLeftPointY, topRightPointY);
                 child.position = new Vector3(childPosX, childPosY, 0);
             }
