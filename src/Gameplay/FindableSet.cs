@@ -30,7 +30,7 @@ namespace _Project._Scripts.Gameplay
             }
         }
         
-        private void OnSetObjectFound(FindableObject o)
+        private void OnSetObjectFound(FindableObject foundObject)
         {
             if (FindableObjects.Exists(f => !f.IsFound))
             {
@@ -40,15 +40,15 @@ namespace _Project._Scripts.Gameplay
 
             if (AnimationDirector != null)
             {
-                StartCoroutine(SetCompletedCoroutine(o));
+                StartCoroutine(SetCompletedCoroutine(foundObject));
             }
         }
 
-        IEnumerator SetCompletedCoroutine(FindableObject o)
+        IEnumerator SetCompletedCoroutine(FindableObject foundObject)
         {
             yield return null;
             var level = FindObjectOfType<LevelController>();
-            level.PlayCutscene(AnimationDirector, AnimationDelays.ContainsKey(o) ? AnimationDelays[o] : 0,level.CurrentLevelState == LevelController.LevelState.Initialization);
+            level.PlayCutscene(AnimationDirector, AnimationDelays.ContainsKey(foundObject) ? AnimationDelays[foundObject] : 0,level.CurrentLevelState == LevelController.LevelState.Initialization);
         }
     }
 

@@ -114,19 +114,19 @@ namespace _Project._Scripts.Gameplay
             
             // extremely inefficient raycast....
             _cursorOverUiCheckFrame = Time.frameCount;
-            var cursorOverUi = new PointerEventData(_eventSystem) { position = _input.PointerPos };
+            var pointerEventData = new PointerEventData(_eventSystem) { position = _input.PointerPos };
             var results = new List<RaycastResult>();
-            _graphicRaycaster.Raycast(cursorOverUi, results);
+            _graphicRaycaster.Raycast(pointerEventData, results);
 
             _isCursorOverUi = results.Count > 0;
             return _isCursorOverUi;
         }
 
-        public void Init(LevelController l)
+        public void Init(LevelController levelController)
         {
             _input = GameManager.Instance.Input;
-            _gameCamera = l.GameCamera;
-            if(l.EmptyClickParticles) _emptyClickParticles = Instantiate(l.EmptyClickParticles, transform);
+            _gameCamera = levelController.GameCamera;
+            if(levelController.EmptyClickParticles) _emptyClickParticles = Instantiate(levelController.EmptyClickParticles, transform);
         }
     }
 }

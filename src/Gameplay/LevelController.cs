@@ -387,8 +387,8 @@ namespace _Project._Scripts.Gameplay
             if (CollectableObjects.Count(c => !c.IsFound) > 0)
             {
                 var lastLine = "all-objects-found-collectables-left";
-                var f = _interface.AllObjectsFoundModal.GetComponentInChildren<TextMeshProUGUI>();
-                f.text += " " + LocalizationManager.GetTranslation(lastLine);
+                var modalText = _interface.AllObjectsFoundModal.GetComponentInChildren<TextMeshProUGUI>();
+                modalText.text += " " + LocalizationManager.GetTranslation(lastLine);
             }
         }
 
@@ -553,11 +553,11 @@ namespace _Project._Scripts.Gameplay
         public void OnDisable()
         {
             LocalizationManager.ParamManagers.Remove(this);
-            var clips = FindObjectsOfType<AudioSource>();
-            foreach (var clip in clips)
+            var audioSources = FindObjectsOfType<AudioSource>();
+            foreach (var audioSource in audioSources)
             {
-                if (clip.clip)
-                    clip.clip.UnloadAudioData();
+                if (audioSource.clip)
+                    audioSource.clip.UnloadAudioData();
             }
         }
         

@@ -14,9 +14,7 @@ namespace _Project._Scripts.Gameplay.ActivationRequirements
 
         private void Update()
         {
-            int animatorParamValue = TargetAnimator.GetInteger(AnimatorParamName);
-
-            IsMet = animatorParamValue == AnimatorParamValue;
+            IsMet = TargetAnimator.GetInteger(AnimatorParamName) == AnimatorParamValue;
         }
     }
 }

@@ -79,8 +79,8 @@ namespace _Project._Scripts.Gameplay.ActivationResults
         private void OnDrawGizmosSelected()
         {
             Gizmos.color = Color.blue;
-            var direction = transform.position + new Vector3(Direction.x, Direction.y, 0) * Length;
-            Gizmos.DrawLine(transform.position, direction);
+            var endPos = transform.position + new Vector3(Direction.x, Direction.y, 0) * Length;
+            Gizmos.DrawLine(transform.position, endPos);
         }
     }
 }

@@ -35,9 +35,9 @@ namespace _Project._Scripts.Gameplay.ActivationResults
             IsInBlockingState = true;
             
             var distance = Vector2.Distance(_movePos, _initialPos);
-            var returnDist = distance / SpeedReturn;
+            var returnDuration = distance / SpeedReturn;
             
-            var tween = transform.DOMove(_initialPos, returnDist);
+            var tween = transform.DOMove(_initialPos, returnDuration);
             yield return new WaitWhile(() => tween.IsActive() && tween.IsPlaying());
             _moveCoroutine = null;
         }
@@ -56,10 +56,10 @@ namespace _Project._Scripts.Gameplay.ActivationResults
         private IEnumerator RemoveObstacleCoroutine()
         {
             var distance = Vector2.Distance(_movePos, _initialPos);
-            var removeDist = distance / SpeedRemove;
+            var removeDuration = distance / SpeedRemove;
             
-            var tween = transform.DOMove(_movePos, removeDist);
-            transform.DOShakeRotation(removeDist / 1.2f, Vector3.one, 10);
+            var tween = transform.DOMove(_movePos, removeDuration);
+            transform.DOShakeRotation(removeDuration / 1.2f, Vector3.one, 10);
             
             yield return new WaitWhile(() => tween.IsActive() && tween.IsPlaying());
             

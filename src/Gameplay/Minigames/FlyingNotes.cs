@@ -46,8 +46,7 @@ namespace _Project._Scripts.Gameplay.Minigames
             } )
                 ;
 
-            float notesPerSecond = InitialNotesPerSecond ;
-            if (_timer - _lastNoteSpawnedTime > 1 / notesPerSecond)
+            if (_timer - _lastNoteSpawnedTime > 1 / InitialNotesPerSecond)
             {
                 SpawnNote();
             }

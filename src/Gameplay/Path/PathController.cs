@@ -149,7 +149,7 @@ namespace _Project._Scripts.Gameplay.Path
 
             var distanceBefore = follower.CurrentPathDistance;
             var offset = follower.ControllerUpdate(deltaMove);
-            if (deltaMove != 0) follower.Direction = (Vector2) (offset / deltaMove);
+            if (deltaMove != 0) follower.Direction = offset / deltaMove;
             if (follower.CurrentPathDistance < distanceBefore) OnMoveCycleFinished.Invoke(follower);
         }
 

@@ -22,7 +22,7 @@ namespace _Project._Scripts.Gameplay.Special {
       TrapAnimator.AnimatorSyncEvent.AddListener(OnTrapAnimationSync);
     }
 
-    private void OnTrapAnimationSync(string arg0) {
+    private void OnTrapAnimationSync(string eventTag) {
       var hits = new RaycastHit2D[10];
       TrapZone.Cast(Vector2.zero, TrapFilter, hits);
 
@@ -40,7 +40,7 @@ namespace _Project._Scripts.Gameplay.Special {
     }
 
     private IEnumerator TrapCoroutine(PathFollower follower) {
-      var path = follower.PathController;
+      var pathController = follower.PathController;
       follower.PathController.RemoveFollower(follower);
 
       follower.GetComponent<UnityEngine.Rendering.SortingGroup>().sortingOrder += 100;
@@ -54,7 +54,7 @@ namespace _Project._Scripts.Gameplay.Special {
       
       follower.GetComponent<UnityEngine.Rendering.SortingGroup>().sortingOrder -= 100;
       follower.transform.position = follower.PathController.Path.path.GetPointAtDistance(0);
-      path.AddFollower(follower);
+      pathController.AddFollower(follower);
     }
   }
 }

@@ -15,16 +15,16 @@ namespace _Project._Scripts.Gameplay.Tutorial {
         yield return TutorialMessages[i].ShowCoroutine();
       }
 
-      var pr = _gm.ProfileService.GetLevelProgress(_gm.SceneService.CurrentLevelNumber);
-      pr.TutorialCompleted = true;
+      var progress = _gm.ProfileService.GetLevelProgress(_gm.SceneService.CurrentLevelNumber);
+      progress.TutorialCompleted = true;
       _gm.ProfileService.SaveCurrentProfile();
     }
 
     public void Activate(LevelController lc) {
       _gm = GameManager.Instance;
-      var pr = _gm.ProfileService.GetLevelProgress(_gm.SceneService.CurrentLevelNumber);
+      var progress = _gm.ProfileService.GetLevelProgress(_gm.SceneService.CurrentLevelNumber);
 
-      if (pr.TutorialCompleted) {
+      if (progress.TutorialCompleted) {
         return;
       }
 

@@ -53,8 +53,8 @@ namespace _Project._Scripts.Gameplay.UI {
 		}
 
 		public void MoveInstantlyTo(Vector2 targetPos) {
-			var targetTransform = _gameCamera.transform;
-			targetTransform.position = new Vector3(targetPos.x, targetPos.y, targetTransform.position.z);
+			var cameraTransform = _gameCamera.transform;
+			cameraTransform.position = new Vector3(targetPos.x, targetPos.y, cameraTransform.position.z);
 		}
 
         private void LateUpdate() {
@@ -193,10 +193,10 @@ namespace _Project._Scripts.Gameplay.UI {
             }
         }
 
-        public void Init(LevelController l) {
+        public void Init(LevelController levelController) {
             _input = GameManager.Instance.Input;
             _gameCamera = GetComponent<Camera>();
-            _inputManager = l.InputManager;
+            _inputManager = levelController.InputManager;
             _soundService = GameManager.Instance.SoundService;
             _absoluteZoomDelta = _zoomBoundaries.MaxZoomLevel - _zoomBoundaries.MinZoomLevel;
             ZoomLevel = _zoomBoundaries.MinZoomLevel;
