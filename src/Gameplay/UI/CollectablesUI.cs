@@ -115,9 +115,9 @@ namespace _Project._Scripts.Gameplay.UI
         }
 
         private void OnCollectableFound(CollectableObject col) {
-            var foundCollectables = _collectables.Count(c => !c.IsFound);
-            CollectablesCounter.text = foundCollectables + " X";
-            if(foundCollectables == 0) {
+            var remainingCollectables = _collectables.Count(c => !c.IsFound);
+            CollectablesCounter.text = remainingCollectables + " X";
+            if(remainingCollectables == 0) {
                 gameObject.SetActive(false);
             }
         }

@@ -33,7 +33,7 @@ namespace _Project._Scripts.Gameplay.UI
             var bounds = cols.First().bounds;
 
             var tr = findable.transform;
-            var localScale = tr.lossyScale;
+            var lossyScale = tr.lossyScale;
 
             var contentRectTransform = ContentTransform.GetComponent<RectTransform>();
 
@@ -43,8 +43,8 @@ namespace _Project._Scripts.Gameplay.UI
             var heightScale = heightContainer / bounds.size.y;
             var widthScale = widthContainer / bounds.size.x;
 
-            var absLocalTransformScaleX = Mathf.Abs(_levelInterface.ContentScale * localScale.x);
-            var absLocalTransformScaleY = Mathf.Abs(_levelInterface.ContentScale * localScale.y);
+            var absLocalTransformScaleX = Mathf.Abs(_levelInterface.ContentScale * lossyScale.x);
+            var absLocalTransformScaleY = Mathf.Abs(_levelInterface.ContentScale * lossyScale.y);
 
             var maxWidthScale = Mathf.Min(widthScale, absLocalTransformScaleX);
             var maxHeightScale = Mathf.Min(heightScale, absLocalTransformScaleY);
@@ -52,7 +52,7 @@ namespace _Project._Scripts.Gameplay.UI
             var changedScale = Mathf.Min(maxWidthScale, maxHeightScale);
             
             contentClone.transform.rotation = _findableObject.transform.rotation;
-            contentClone.transform.localScale = new Vector3(changedScale * Mathf.Sign(localScale.x), changedScale * Mathf.Sign(localScale.y), 1) * findable.UiScaleMultiplier;
+            contentClone.transform.localScale = new Vector3(changedScale * Mathf.Sign(lossyScale.x), changedScale * Mathf.Sign(lossyScale.y), 1) * findable.UiScaleMultiplier;
             
             cols.ToList().ForEach(c => c.enabled = false);
         }

@@ -145,8 +145,7 @@ namespace _Project._Scripts.Gameplay.UI
 
         public void SetMaterial(ColorSchemeData colorScheme)
         {
-            var childSetMaterials = GetComponentsInChildren<IUiMaterialSetter>(true).Except(new[] {this});
-            var childSetMaterialsList=childSetMaterials.ToList();
+            var childSetMaterialsList = GetComponentsInChildren<IUiMaterialSetter>(true).Except(new[] {this}).ToList();
             for (var i = 0; i < childSetMaterialsList.Count; i++)
             {
                 childSetMaterialsList[i].SetMaterial(colorScheme);
@@ -224,7 +223,7 @@ namespace _Project._Scripts.Gameplay.UI
             NextLevelButton.Init();
         }
 
-        private void OnScroll(Vector2 arg0)
+        private void OnScroll(Vector2 scrollPosition)
         {
             int childCount = _findablesParent.transform.childCount;
             RectTransform nearestChildRect=null;
@@ -244,10 +243,10 @@ namespace _Project._Scripts.Gameplay.UI
                 RectTransform childRect = child.GetComponent<RectTransform>();
                 bool isObjectVisible = IsRectOverlaps(childRect, _objectsVisibilityRect);
                 
-                Renderer[] rs = child.GetComponentsInChildren<Renderer>();
-                for (int j = 0; j < rs.Length; j++)
+                Renderer[] renderers = child.GetComponentsInChildren<Renderer>();
+                for (int j = 0; j < renderers.Length; j++)
                 {
-                    rs[j].enabled = isObjectVisible;
+                    renderers[j].enabled = isObjectVisible;
                 }
                 Image[] images = child.GetComponentsInChildren<Image>();
                 for (int j = 0; j < images.Length; j++)
@@ -302,11 +301,11 @@ namespace _Project._Scripts.Gameplay.UI
 
         private bool IsRectOverlaps(RectTransform rt1, RectTransform rt2)
         {
-            Vector3[] v= new Vector3[4];
-            rt1.GetWorldCorners(v);
-            Rect rect1 = new Rect(v[0].x, v[0].y, v[2].x - v[0].x, v[2].y - v[0].y);
-            rt2.GetWorldCorners(v);
-            Rect rect2 = new Rect(v[0].x, v[0].y, v[2].x - v[0].x, v[2].y - v[0].y);
+            Vector3[] corners= new Vector3[4];
+            rt1.GetWorldCorners(corners);
+            Rect rect1 = new Rect(corners[0].x, corners[0].y, corners[2].x - corners[0].x, corners[2].y - corners[0].y);
+            rt2.GetWorldCorners(corners);
+            Rect rect2 = new Rect(corners[0].x, corners[0].y, corners[2].x - corners[0].x, corners[2].y - corners[0].y);
             return rect1.Overlaps(rect2);
         }
 
@@ -330,11 +329,11 @@ namespace _Project._Scripts.Gameplay.UI
             {
                 return;
             }
-            foreach (FindableObject obj in findableObjects)
+            foreach (FindableObject findable in findableObjects)
             {
-                FindableObjectUi findableObject = Instantiate(_singleObjectUiPrefab, _findablesParent);
-                findableObject.Init(obj, this);
-                _singleObjectsUi.Add(findableObject);
+                FindableObjectUi findableObjectUi = Instantiate(_singleObjectUiPrefab, _findablesParent);
+                findableObjectUi.Init(findable, this);
+                _singleObjectsUi.Add(findableObjectUi);
             }
         }
 

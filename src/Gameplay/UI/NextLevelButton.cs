@@ -54,7 +54,7 @@ namespace _Project._Scripts.Gameplay.UI
             UpdateButtonState();
         }
 
-        private void OnFindableFound(FindableObject arg0)
+        private void OnFindableFound(FindableObject findable)
         {
             StartCoroutine(UpdateStateAfterAnimationLockOver());
         }
@@ -63,9 +63,9 @@ namespace _Project._Scripts.Gameplay.UI
         {
             ObjectsCount.enabled = false;
             SetStar.enabled = false;
-            var rqs = _lc.CompletionRequirements;
+            var requirements = _lc.CompletionRequirements;
             
-            if (rqs.MinObjectsCount > 0)
+            if (requirements.MinObjectsCount > 0)
             {
                 var foundCount = _lc.AllFindableObjects.Count(o=>o.IsFound);
                 if (_lc.CompletionRequirements.MinObjectsCount-foundCount>0)
@@ -83,8 +83,8 @@ namespace _Project._Scripts.Gameplay.UI
                 }
             }
             
-            var completed = !rqs.RequiredSets.Exists(s => !s.IsComplete) &&
-                            !rqs.RequiredObjects.Exists(o => !o.IsFound);
+            var completed = !requirements.RequiredSets.Exists(s => !s.IsComplete) &&
+                            !requirements.RequiredObjects.Exists(o => !o.IsFound);
 
             SetStar.enabled = !completed;
             Button.interactable = completed;
@@ -114,15 +114,15 @@ namespace _Project._Scripts.Gameplay.UI
                 _hintTweener = null;
             }
             
-            var rqs = _lc.CompletionRequirements;
-            var hintKey = rqs.MinObjectsCount > 0 ? HintMinObjectsKey : HintTargetObjectsKey;
+            var requirements = _lc.CompletionRequirements;
+            var hintKey = requirements.MinObjectsCount > 0 ? HintMinObjectsKey : HintTargetObjectsKey;
             HintUi.gameObject.SetActive(true);
             HintUi.GetComponentInChildren<Localize>().SetTerm(hintKey);
             HintUi.alpha = 0;
             
             _hintTweener = DOTween.To(()=>HintUi.alpha, _=>HintUi.alpha = _, 1, _hintShowHideDuration);
             
-            if (rqs.MinObjectsCount > 0)
+            if (requirements.MinObjectsCount > 0)
             {
                 GetComponentInParent<LevelInterface>().ScrollToFirstActiveFindable();
             }

@@ -85,14 +85,14 @@ namespace _Project._Scripts.Gameplay.UI
                 Vector3 findableScale = findableObject.transform.lossyScale;
 
                 Rect slotRect = contentTransform.GetComponent<RectTransform>().rect;
-                float slotXScale = slotRect.height / contentBounds.size.y;
-                float slotYScale = slotRect.width / contentBounds.size.x;
+                float slotYScale = slotRect.height / contentBounds.size.y;
+                float slotXScale = slotRect.width / contentBounds.size.x;
                 
                 float worldXScale = Mathf.Abs(_levelInterface.ContentScale * findableScale.x);
                 float worldYScale = Mathf.Abs(_levelInterface.ContentScale * findableScale.y);
 
-                float finalXScale = Mathf.Min(slotYScale, worldXScale);
-                float finalYScale = Mathf.Min(slotXScale, worldYScale);
+                float finalXScale = Mathf.Min(slotXScale, worldXScale);
+                float finalYScale = Mathf.Min(slotYScale, worldYScale);
                 float finalScale = Mathf.Min(finalXScale, finalYScale);
 
                 content.transform.SetParent(contentTransform);

@@ -35,9 +35,9 @@ namespace _Project._Scripts.Gameplay.UI.CE
         {
             BgImage.sprite = isLocked ? LockedBG : UnlockedBG;
             Image.sprite = isLocked ? Data.LockedSprite : Data.Sprite;
-            foreach (TextMeshProUGUI image in GetComponentsInChildren<TextMeshProUGUI>())
+            foreach (TextMeshProUGUI text in GetComponentsInChildren<TextMeshProUGUI>())
             {
-                image.color = isLocked ? Color.white : Color.black;
+                text.color = isLocked ? Color.white : Color.black;
             }
         }
     }

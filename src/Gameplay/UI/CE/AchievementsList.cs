@@ -48,9 +48,9 @@ namespace _Project._Scripts.Gameplay.UI.CE
                     setter.SetMaterial(_colorScheme);
                 }
                 
-                float handleX = StartOffsetLeft - Mathf.FloorToInt(i) * Mathf.Tan(ContentRotation) * panelTransform.rect.height;
+                float handleX = StartOffsetLeft - i * Mathf.Tan(ContentRotation) * panelTransform.rect.height;
 
-                float handleY = -Mathf.FloorToInt(i) * (panelTransform.rect.height + 10);
+                float handleY = -i * (panelTransform.rect.height + 10);
                 Vector2 handlePos = FirstPanelOffset + new Vector2(handleX, handleY);
                 var panelRect = panel.GetComponent<RectTransform>();
 
@@ -62,7 +62,7 @@ namespace _Project._Scripts.Gameplay.UI.CE
             
             UpdateAchList();
             
-            float newContentHeight = Mathf.CeilToInt(i) * (PanelPrefab.GetComponent<RectTransform>().rect.height + 10) - ContentHeightOffset;
+            float newContentHeight = i * (PanelPrefab.GetComponent<RectTransform>().rect.height + 10) - ContentHeightOffset;
             ContentTransform.sizeDelta = new Vector2(ContentTransform.sizeDelta.x,  newContentHeight);
 
             Scrollbar.onValueChanged.AddListener(OnScrollbarValueChanged);

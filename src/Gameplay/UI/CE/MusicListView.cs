@@ -138,14 +138,14 @@ namespace _Project._Scripts.Gameplay.UI.CE {
       currentPlayTogglePair.Key.isOn = false;
 
       // Find next track and play it (by enabling play toggle manually)
-      var nextTrackItem = _musicListItems.FindIndex(
+      var nextTrackIndex = _musicListItems.FindIndex(
         trackListItem => trackListItem.TrackDataItem.MusicClip == currentTrack) + 1;
 
-      if (nextTrackItem >= _musicListItems.Count) {
-        nextTrackItem = 0;
+      if (nextTrackIndex >= _musicListItems.Count) {
+        nextTrackIndex = 0;
       }
 
-      var nextTrack = _musicListItems[nextTrackItem].TrackDataItem.MusicClip;
+      var nextTrack = _musicListItems[nextTrackIndex].TrackDataItem.MusicClip;
 
       var newPlayTogglePair = _playTogglesToTrackDict
         .FirstOrDefault(x => x.Value == nextTrack);

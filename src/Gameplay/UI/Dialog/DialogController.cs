@@ -160,8 +160,8 @@ namespace _Project._Scripts.Gameplay.UI.Dialog
                 }
             }
             
-            string namePrefix = CharacterNameKeys[statement.CharacterTypeSpeaking];
-            NameText.SetTerm(namePrefix);
+            string nameTerm = CharacterNameKeys[statement.CharacterTypeSpeaking];
+            NameText.SetTerm(nameTerm);
             
             string translation = LocalizationManager.GetTranslation(statement.TranslationKey);
             

@@ -18,9 +18,9 @@ namespace _Project._Scripts.Gameplay.UI.Settings
             Toggle.onValueChanged.AddListener(OnValueChanged);
         }
 
-        private void OnValueChanged(bool arg0)
+        private void OnValueChanged(bool isOn)
         {
-            _gm.ProfileService.CommonGameData.Settings.IsSystemCursor = arg0;
+            _gm.ProfileService.CommonGameData.Settings.IsSystemCursor = isOn;
             _gm.ProfileService.ApplyGameSettings();
         }
     }

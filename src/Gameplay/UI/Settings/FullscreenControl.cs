@@ -18,9 +18,9 @@ namespace _Project._Scripts.Gameplay.UI.Settings
             Toggle.onValueChanged.AddListener(OnValueChanged);
         }
 
-        private void OnValueChanged(bool arg0)
+        private void OnValueChanged(bool isOn)
         {
-            _gm.ProfileService.CommonGameData.Settings.ScreenSettings.IsFullscreenMode = arg0;
+            _gm.ProfileService.CommonGameData.Settings.ScreenSettings.IsFullscreenMode = isOn;
             _gm.ProfileService.ApplyGameSettings();
         }
     }
