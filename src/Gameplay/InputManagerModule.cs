@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using _Project._Scripts.Core;
 using _Project._Scripts.Gameplay.ActivationTriggers;
+using _Project._Scripts.Gameplay.DreamLayer;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -99,7 +100,7 @@ namespace _Project._Scripts.Gameplay
         {
             var hits = new RaycastHit2D[10]; 
             Physics2D.GetRayIntersectionNonAlloc(_gameCamera.ScreenPointToRay(_input.PointerPos), hits, 100f, _dreamLayerMask);
-            return hits.ToList().Any(h => h.transform != null && h.transform.gameObject.CompareTag("DreamMaskCollider"));
+            return hits.ToList().Any(h => h.transform != null && h.transform.gameObject.CompareTag(DreamMask.DreamMaskColliderTag));
         }
         
         /// <summary>
