@@ -85,6 +85,6 @@ public class VertexPathMoover : MonoBehaviour
     private float _currentTime;
     private VertexPath _vertexPath;
     protected Transform transform;
-    private const float _minimumSqrDelta = 0.0025000002f;
+    private const float _minimumSqrDelta = 0.05f * 0.05f;
     private Vector3 _nearPoint;
 }

@@ -27,16 +27,16 @@ namespace _Project._Scripts.Core
             callback();
         }
         
-        public void SetVSync(bool screenSettingsIsVSyncOn)
+        public void SetVSync(bool isVSyncOn)
         {
-            QualitySettings.vSyncCount = screenSettingsIsVSyncOn ? 1 : 0;
+            QualitySettings.vSyncCount = isVSyncOn ? 1 : 0;
         }
         
         /// <summary>
         /// Does nothing while ChangeScreenModeCoroutine is non-null. Fullscreen uses the monitor's
         /// current resolution and windowed mode uses MinWindowSize, both at 60 Hz.
         /// </summary>
-        public void SetFullscreen(bool screenSettingsIsFullscreenMode)
+        public void SetFullscreen(bool isFullscreen)
         {
             if (ChangeScreenModeCoroutine != null)
             {
@@ -44,8 +44,8 @@ namespace _Project._Scripts.Core
             }
             
             Screen.fullScreenMode = FullScreenMode.ExclusiveFullScreen;
-            Screen.fullScreen = screenSettingsIsFullscreenMode;
-            if (screenSettingsIsFullscreenMode)
+            Screen.fullScreen = isFullscreen;
+            if (isFullscreen)
             {
                 Screen.SetResolution(Screen.currentResolution.width, Screen.currentResolution.height, true, 60);
             }

@@ -221,8 +221,8 @@ namespace _Project._Scripts.Core
 
             try
             { 
-            var profileName = $"{CurrentProfile.Name}.dat";
-            var filePath = Path.Combine(_gm.AppDataPath, profileName);
+            var profileNameFile = $"{CurrentProfile.Name}.dat";
+            var filePath = Path.Combine(_gm.AppDataPath, profileNameFile);
             var bytes = SerializationUtility.SerializeValue(CurrentProfile, DataFormat.Binary);
             File.WriteAllBytes(filePath, bytes);
             }

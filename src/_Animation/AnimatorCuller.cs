@@ -27,8 +27,8 @@ namespace _Project._Scripts._Animation
 
         if (!apply) continue;
 
-        AnimatorCuller par = t.gameObject.AddComponent<AnimatorCuller>();
-        par.Init(t);
+        AnimatorCuller culler = t.gameObject.AddComponent<AnimatorCuller>();
+        culler.Init(t);
       }
     }
 

@@ -33,8 +33,8 @@ namespace _Project._Scripts._Animation
 
         if (!apply) continue;
 
-        AnimatorSoftCuller par = t.gameObject.AddComponent<AnimatorSoftCuller>();
-        par.Init(t, activatorController);
+        AnimatorSoftCuller culler = t.gameObject.AddComponent<AnimatorSoftCuller>();
+        culler.Init(t, activatorController);
       }
     }
 
@@ -123,15 +123,15 @@ namespace _Project._Scripts._Animation
 
       private void LateUpdate()
       {
-        int cur = 0;
+        int activatedCount = 0;
 
-        while (stack.Count > 0 && cur < ActivateInFrame)
+        while (stack.Count > 0 && activatedCount < ActivateInFrame)
         {
           bool activated = stack.Pop().ActivateAnimator();
 
           if (!activated) continue;
 
-          cur++;
+          activatedCount++;
         }
       }
     }
