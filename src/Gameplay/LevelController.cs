@@ -395,8 +395,7 @@ namespace _Project._Scripts.Gameplay
         private void UpdateFindablesProgress()
         {
             var progress = _gm.ProfileService.GetLevelProgress(_gm.SceneService.CurrentLevelNumber);
-            var found = AllFindableObjects.Count(c => c.IsFound);
-            progress.FoundObjectsCount = found;
+            progress.FoundObjectsCount = AllFindableObjects.Count(c => c.IsFound);
 
             if (CompletionRequirements.Check(this))
             {
@@ -411,8 +410,7 @@ namespace _Project._Scripts.Gameplay
         private void UpdateCollectablesProgress()
         {
             var progress = _gm.ProfileService.GetLevelProgress(_gm.SceneService.CurrentLevelNumber);
-            var found = CollectableObjects.Count(c => c.IsFound);
-            progress.FoundCollectablesCount = found;
+            progress.FoundCollectablesCount = CollectableObjects.Count(c => c.IsFound);
             _gm.ProfileService.SaveCurrentProfile();
         }
 

@@ -9,9 +9,9 @@ namespace _Project._Scripts.Gameplay.ActivationResults
         
         public override void Execute()
         {
-            var path = GetComponent<IMovingCharacterInteractions>();
-            if (path != null)
-                path.MovePause(PauseTime);
+            var movingCharacter = GetComponent<IMovingCharacterInteractions>();
+            if (movingCharacter != null)
+                movingCharacter.MovePause(PauseTime);
         }
     }
 }

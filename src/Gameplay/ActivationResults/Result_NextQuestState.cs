@@ -7,8 +7,7 @@ namespace _Project._Scripts.Gameplay.ActivationResults
     {
         public override void Execute()
         {
-            var questStates = GetComponent<QuestStatesObject>();
-            questStates.NextState();
+            GetComponent<QuestStatesObject>().NextState();
         }
     }
 }

@@ -9,7 +9,7 @@ namespace _Project._Scripts.Gameplay.Path
     {
         public int MaxConcurrentFollowers = 4;
         public int FollowerLifecycles = 1;
-        private readonly Dictionary<PathFollower, int> _followerLifetimeTimers = new Dictionary<PathFollower, int>();
+        private readonly Dictionary<PathFollower, int> _followerLifecyclesLeft = new Dictionary<PathFollower, int>();
 
         public Transform SpawnTransform;
         public PathFollower followerToSpawn;
@@ -22,7 +22,7 @@ namespace _Project._Scripts.Gameplay.Path
 
         public void SpawnNewFollower()
         {
-            if (_followerLifetimeTimers.Count >= MaxConcurrentFollowers)
+            if (_followerLifecyclesLeft.Count >= MaxConcurrentFollowers)
             {
                 return;
             }
@@ -30,7 +30,7 @@ namespace _Project._Scripts.Gameplay.Path
             PathFollower newFollower = Instantiate(followerToSpawn, SpawnTransform);
             _pathController.AddFollower(newFollower);
             newFollower.transform.localPosition = Vector3.zero;
-            _followerLifetimeTimers.Add(newFollower, FollowerLifecycles);
+            _followerLifecyclesLeft.Add(newFollower, FollowerLifecycles);
         }
 
         private void Start()
@@ -46,13 +46,13 @@ namespace _Project._Scripts.Gameplay.Path
 
         private void OnMoveCycleFinished(PathFollower follower)
         {
-            if (_followerLifetimeTimers.ContainsKey(follower))
+            if (_followerLifecyclesLeft.ContainsKey(follower))
             {
-                _followerLifetimeTimers[follower] -= 1;
-                if (_followerLifetimeTimers[follower] <= 0)
+                _followerLifecyclesLeft[follower] -= 1;
+                if (_followerLifecyclesLeft[follower] <= 0)
                 {
                     _pathController.RemoveFollower(follower);
-                    _followerLifetimeTimers.Remove(follower);
+                    _followerLifecyclesLeft.Remove(follower);
                     Destroy(follower.gameObject);
                 }
             }

@@ -120,9 +120,9 @@ namespace _Project._Scripts.Gameplay.UI
             AnimatedByStartupAnimation.ForEach(t=>
             {
                 var initialPos = t.localPosition;
-                var targetPos = initialPos.y;
-                t.localPosition = new Vector3(initialPos.x, targetPos-800, initialPos.z);
-                t.DOLocalMoveY(targetPos, 2);
+                var targetY = initialPos.y;
+                t.localPosition = new Vector3(initialPos.x, targetY-800, initialPos.z);
+                t.DOLocalMoveY(targetY, 2);
             });
             
             _state = MainMenuStates.Animation;
